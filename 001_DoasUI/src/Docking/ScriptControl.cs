@@ -31,7 +31,7 @@ namespace DoasUI.Docking
 		private System.Windows.Forms.OpenFileDialog openFileDialogScript;
 		private DoasCore.Script.Script dsScript;
 		private IConfiguration confUser = ConfigurationFactory.CreateConfiguration(typeof(ScriptControl).Assembly);
-		private LoggingUIWriter uiMessages;
+		private UserInterfaceWriter uiMessages;
 		private string szScriptFile;
 		private System.IAsyncResult arExecute;
 		private RunScriptRoutine cesfAsync;
@@ -69,7 +69,7 @@ namespace DoasUI.Docking
 			InitializeComponent();
 
 			confUser.Section = "ScriptControl";
-			uiMessages = new LoggingUIWriter();
+			uiMessages = new UserInterfaceWriter();
 
 			SetScriptButtons(ScriptState.Stopped);
 

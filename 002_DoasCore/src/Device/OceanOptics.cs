@@ -6,7 +6,6 @@ using DoasCore.Utils;
 using DoasCore.Math;
 using DoasCore.Spectra;
 
-using DevX;
 
 namespace DoasCore.Device
 {

@@ -13,14 +13,14 @@ namespace DoasCore.HMI
 	/// </summary>
 	public class OldUI : IOldUI
 	{
-		LoggingUIWriter uiMessages;
+		UserInterfaceWriter uiMessages;
 
 		/// <summary>
 		/// Default constructor
 		/// </summary>
 		public OldUI() 
 		{
-			uiMessages = new LoggingUIWriter();
+			uiMessages = new UserInterfaceWriter();
 		}
 
 		/// <summary>

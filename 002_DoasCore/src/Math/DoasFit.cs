@@ -472,7 +472,7 @@ namespace DoasCore.Math
 			if(!specTarget.IsWavelengthValid) fitMode = PrepareFitMode.ChannelBasedPrepared;
 			if((fitMode & PrepareFitMode.ChannelBasedPrepared) != 0) bFitUsedChannels = true;
 			else bFitUsedChannels = false;
-			if(!specTarget.PrepareFit(fitMode | (bLogTargetSpectrum? PrepareFitMode.Log : 0)))
+			if(!specTarget.PrepareFit(fitMode | (bLogTargetSpectrum? PrepareFitMode.LogarithmSpectrum : 0)))
 			{
 				szErrorText = "Prepare failed!";
 				return false;
@@ -496,7 +496,7 @@ namespace DoasCore.Math
 					return false;
 				}
 
-				if(!specData.PrepareFit(fitMode | (bNormalizeReferences? PrepareFitMode.Normalize : 0)))
+				if(!specData.PrepareFit(fitMode | (bNormalizeReferences? PrepareFitMode.NormalizeData : 0)))
 				{
 					szErrorText = "Prepare reference failed!";
 					return false;

@@ -15,6 +15,16 @@ namespace DoasCore.Script
 	public delegate void ScriptExecutorCompiledSuccessful(
 		ScriptExecutor dsSender);
 
+	/// <summary>
+	/// ScriptCompiledSuccessful
+	/// </summary>
+	public delegate void ScriptCompiledSuccessful(IScript scriptSender);
+
+	/// <summary>
+	/// ScriptStoppingChanged
+	/// </summary>
+	public delegate void ScriptStoppingChanged(IScript scriptSender);
+
 	/// <summary>Script executor class. Assembles the most important 
 	/// classes to execute scripts created with any CLS supporting language
 	/// in a similar manner.</summary>
@@ -183,8 +193,8 @@ namespace DoasCore.Script
 			// Redirect Console's input and output to dialog windows
 			try
 			{
-				Console.SetOut(new LoggingUIWriter());
-				Console.SetError(new LoggingUIWriter());
+				Console.SetOut(new UserInterfaceWriter());
+				Console.SetError(new UserInterfaceWriter());
 				Console.SetIn(new UserInterfaceReader());
 
 				// Search for main() - function

@@ -4,17 +4,6 @@ using System.Collections;
 namespace DoasCore.Spectra
 {
 	#region ----------- SpectraCollection delegates -------------- 
-	/// <summary>
-	/// Delegate type definition for functions listening to
-	/// the SpectrumAdded and SpectrumRemoved events.
-	/// </summary>
-	public delegate void SpectraEventHandler(ISpectraCollection scSender, ISpectrum specChanged);
-
-	/// <summary>
-	/// Delegate type definition for functions listening to
-	/// the SpectrumPropertyChanged event.
-	/// </summary>
-	public delegate void SpectraPropertyChangedEventHandler(ISpectraCollection scSender, ISpectrum specChanged, object objProperty);
 
 	#endregion//-- SpectraCollection delegates ------------
 

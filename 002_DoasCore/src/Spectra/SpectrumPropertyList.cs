@@ -5,12 +5,6 @@ using System.Runtime.Serialization;
 namespace DoasCore.Spectra
 {
     /// <summary>
-    /// This delegate is called after a spectrum property list has been changed.
-    /// </summary>
-    [Serializable]
-    public delegate void SpectrumPropertyListChanged (object objSender, object objPropertyKey);
-
-    /// <summary>
     /// Represents a sorted list of spectrum properties that can be accessed by either key or index. <br/>
     /// <b>Properties of this class are implemented for COM serialization and therefore inGUI builder.
     /// Do not modify this class if you are not sure enough of that you are doing.</b>

@@ -173,7 +173,17 @@ namespace DoasCore.Utils
 
 		public string[] SubKeys {
 			get {
-				return null;
+				// the sub sections are the next name part of every key below the current section
+				string szPrefix = section.Length > 0 ? section.Replace ("\\", ".") + "." : "";
+				ArrayList alKeys = new ArrayList();
+				foreach (string szProp in props.AllKeys) {
+					if (!szProp.StartsWith (szPrefix))
+						continue;
+					string[] szParts = szProp.Substring (szPrefix.Length).Split ('.');
+					if (szParts.Length > 1 && !alKeys.Contains (szParts[0]))
+						alKeys.Add (szParts[0]);
+				}
+				return (string[])alKeys.ToArray (typeof (string));
 			}
 		}
 

@@ -47,5 +47,13 @@ namespace DoasCore.Math.Fit
 			vSlopeVector.Zero();
 			return vSlopeVector;
 		}
+
+		/// <summary>
+		/// This function has no linear parameters, so every basis function is zero.
+		/// </summary>
+		public override double GetLinearBasisFunction(double fXValue, int iParamID, bool bFixedID)
+		{
+			return 0.0;
+		}
 	}
 }

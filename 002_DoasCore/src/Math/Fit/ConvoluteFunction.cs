@@ -97,6 +97,36 @@ namespace DoasCore.Math.Fit
 		}
 
 		/// <summary>
+		/// Point slope, summed over the kernel grid the same way as GetValue.
+		/// </summary>
+		public override double GetSlope(double fXValue)
+		{
+			Vector vXKernel = Kernel.GetXData();
+			Vector vKernel  = new Vector();
+
+			Kernel.ConvolutionPosition = fXValue;
+
+			vKernel.Size = vXKernel.Size;
+			pfKernel.GetValues(vXKernel, vKernel);
+
+			double fResult=0;
+
+			for (int i=0; i<vXKernel.Size; i++)
+			{
+				fResult += vKernel[i] * pfFunc.GetSlope(fXValue - vXKernel[i]);
+			}
+			return fResult;
+		}
+
+		/// <summary>
+		/// This function has no linear parameters, so every basis function is zero.
+		/// </summary>
+		public override double GetLinearBasisFunction(double fXValue, int iParamID, bool bFixedID)
+		{
+			return 0.0;
+		}
+
+		/// <summary>
 		/// Convolves at each X in vXValues and writes the results into vYTargetVector, which is
 		/// resized to match. A progress bar is shown and can be cancelled.
 		/// </summary>

@@ -166,6 +166,14 @@ namespace DoasCore.Math.Fit
 
             return SlopeSplineVector(vXValues, vSlopeVector);
         }
+
+        /// <summary>
+        /// This function has no linear parameters, so every basis function is zero.
+        /// </summary>
+        public override double GetLinearBasisFunction(double fXValue, int iParamID, bool bFixedID)
+        {
+            return 0.0;
+        }
     
         /// <summary>
         /// Initializes the internal values used for the spline evaluation.

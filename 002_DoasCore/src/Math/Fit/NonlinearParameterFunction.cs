@@ -36,6 +36,14 @@ namespace DoasCore.Math.Fit
 			return pfOperand.GetSlopes(vXData, vYData);
 		}
 
+		/// <summary>
+		/// This function has no linear parameters, so every basis function is zero.
+		/// </summary>
+		public override double GetLinearBasisFunction(double fXValue, int iParamID, bool bFixedID)
+		{
+			return 0.0;
+		}
+
 		public override Vector NonlinearParameter
 		{
 

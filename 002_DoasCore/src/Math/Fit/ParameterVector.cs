@@ -17,7 +17,7 @@ namespace DoasCore.Math.Fit
         /// Head of a doubly linked list of links. Each link copies a source parameter of this
         /// vector into a parameter of another vector, which is held fixed there.
         /// </summary>
-        ParameterVector.ParameterLinkItem mLink = null;
+        ParameterLinkItem mLink = null;
 
         Vector                  mParamsInternal = new Vector();
         Vector                  mParamsInternalLowLimit = new Vector();
@@ -152,7 +152,7 @@ namespace DoasCore.Math.Fit
             // The value is written after fixing so that every link whose source is this parameter
             // pushes the new value on to its target.
             mParamsInternal[iParamID]= fValue;
-            ParameterVector.ParameterLinkItem
+            ParameterLinkItem
                         pFirst= mLink, pLink;
             for(pLink= pFirst; pLink != null; pLink= pLink.NextItem)
             {
@@ -351,7 +351,7 @@ namespace DoasCore.Math.Fit
             // Parameter getter.
             mParams[iIndex]= fValue;
             mParamsInternal[iParamID]= fValue;
-            ParameterVector.ParameterLinkItem
+            ParameterLinkItem
                         pFirst= mLink, pLink;
             for(pLink= pFirst; pLink != null; pLink= pLink.NextItem)
             {
@@ -397,7 +397,7 @@ namespace DoasCore.Math.Fit
                 else
                     mParamsInternal.Copy(mParams);
 
-                ParameterVector.ParameterLinkItem
+                ParameterLinkItem
                             pFirst= mLink, pLink;
                 for(pLink= pFirst; pLink != null; pLink= pLink.NextItem)
                 {
@@ -419,7 +419,7 @@ namespace DoasCore.Math.Fit
 
             mError[iIndex]= fValue;
             mErrorInternal[iParamID]= fValue;
-            ParameterVector.ParameterLinkItem
+            ParameterLinkItem
                         pFirst= mLink, pLink;
             for(pLink= pFirst; pLink != null; pLink= pLink.NextItem)
             {
@@ -463,7 +463,7 @@ namespace DoasCore.Math.Fit
                 else
                     mErrorInternal.Copy(mError);
 
-                ParameterVector.ParameterLinkItem
+                ParameterLinkItem
                             pFirst= mLink, pLink;
                 for(pLink= pFirst; pLink != null; pLink= pLink.NextItem)
                 {
