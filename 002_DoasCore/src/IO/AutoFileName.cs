@@ -403,6 +403,9 @@ namespace DoasCore.IO
 						}
 					}
 					CurrentFileNumber=fMaxNum;
+					// the search can end one past the last existing file
+					if (fMaxNum>0 && !System.IO.File.Exists(CurrentFilePath))
+						CurrentFileNumber=fMaxNum-1;
 					break;
 				default:
 					return 0;
