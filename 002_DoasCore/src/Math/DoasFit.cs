@@ -456,7 +456,7 @@ namespace DoasCore.Math
 				return false;
 			}
 
-			if(maFitRanges == null || maFitRanges.Count <= 0) maFitRanges = specTarget.FitRanges;
+			if(maFitRanges == null || maFitRanges.Count <= 0) FitRanges = specTarget.FitRanges;
 
 			specTarget.FitRanges = maFitRanges; 
 

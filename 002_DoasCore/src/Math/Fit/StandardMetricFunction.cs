@@ -46,21 +46,27 @@ namespace DoasCore.Math.Fit
 			return fMeasured.GetFunctionErrors(vXValues, vError);
 		}
 
+		// The minimizers take the model's derivatives: the linear fit solves A p = B with the
+		// model's basis functions in A and the measured data less the model's fixed part in B,
+		// and Levenberg-Marquardt steps along the model's slopes of the nonlinear parameters.
+		public override Matrix GetNonlinearDyDa(Vector vXValues, Matrix mDyDa)
+		{
+			return pfModel.GetNonlinearDyDa(vXValues, mDyDa);
+		}
+
 		public override double GetLinearBasisFunction(double fXValue, int iParamID, bool bFixedID)
 		{
-			return -pfModel.GetLinearBasisFunction(fXValue, iParamID, bFixedID);
+			return pfModel.GetLinearBasisFunction(fXValue, iParamID, bFixedID);
 		}
 
 		public override Vector GetLinearBasisFunctions(Vector vXValues, Vector vBasisFunctions, int iParamID, bool bFixedID)
 		{
-			pfModel.GetLinearBasisFunctions(vXValues, vBasisFunctions, iParamID, bFixedID);
-			return vBasisFunctions.Mul(-1.0);
+			return pfModel.GetLinearBasisFunctions(vXValues, vBasisFunctions, iParamID, bFixedID);
 		}
 
 		public override Matrix GetLinearAMatrix(Vector vXValues, Matrix mA)
 		{
-			pfModel.GetLinearAMatrix(vXValues, mA);
-			return mA.Mul(-1.0);
+			return pfModel.GetLinearAMatrix(vXValues, mA);
 		}
 
 		/// <summary>
