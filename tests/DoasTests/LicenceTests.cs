@@ -31,14 +31,14 @@ namespace DoasTests
 				File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
 			File.Copy(Path.Combine(CoreFolder, LicenseKeyProvider.DOASIS_PUBLICKEY), Path.Combine(dir, LicenseKeyProvider.DOASIS_PUBLICKEY));
 			AppDomain domain = AppDomain.CreateDomain("unlicensed", null, new AppDomainSetup { ApplicationBase = dir });
-			try
+			// the domain is not unloaded: Mono's registry emulation fails to flush while unloading it
 			{
 				Unlicensed probe = (Unlicensed)domain.CreateInstanceAndUnwrap(typeof(Unlicensed).Assembly.FullName, typeof(Unlicensed).FullName);
 				string error = probe.NewSpectrum();
 				Assert.NotNull(error);
 				Assert.Contains("LicenseException: No valid license key found!", error);
 			}
-			finally { AppDomain.Unload(domain); }
+
 		}
 
 		[Fact]

@@ -89,8 +89,10 @@ namespace DoasTests
 			Assert.True(spec.IsWavelengthValid);
 			Assert.Equal(301.0, spec.Wavelength[2], 10);
 
+			MonitoredArrayDouble previous = Spectrum.DefaultCalibPolynomial;
 			Spectrum.DefaultCalibPolynomial = new MonitoredArrayDouble(new double[] { 400.0, 0.25 });
-			Assert.Equal(400.0, Spectrum.DefaultCalibPolynomial[0]);
+			try { Assert.Equal(400.25, new Spectrum(true).Wavelength[1], 10); }
+			finally { Spectrum.DefaultCalibPolynomial = previous; }
 		}
 
 		[Fact]
