@@ -282,7 +282,7 @@ namespace DoasUI.Docking
 		{
 			if (radioButtonNormal.Checked)
 			{
-				cmMode = DoasFitReferenceInfo.CoefficientMode.CM_NORMAL;
+				cmMode = DoasFitReferenceInfo.CoefficientMode.Normal;
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace DoasUI.Docking
 			if (radioButtonFixed.Checked)
 			{
 				textBoxCoeffFix.Enabled = true;
-				cmMode = DoasFitReferenceInfo.CoefficientMode.CM_FIXED;
+				cmMode = DoasFitReferenceInfo.CoefficientMode.Fixed;
 			}
 			else
 				textBoxCoeffFix.Enabled = false;
@@ -307,9 +307,9 @@ namespace DoasUI.Docking
 				textBoxCoeffHigh.Enabled = true;
 				checkBoxCoeffLimitHard.Enabled = true;
 				if (checkBoxCoeffLimitHard.Checked)
-					cmMode = DoasFitReferenceInfo.CoefficientMode.CM_LIMIT_HARD;
+					cmMode = DoasFitReferenceInfo.CoefficientMode.LimitHard;
 				else
-					cmMode = DoasFitReferenceInfo.CoefficientMode.CM_LIMIT_SOFT;
+					cmMode = DoasFitReferenceInfo.CoefficientMode.LimitSoft;
 			}
 			else
 			{
@@ -324,7 +324,7 @@ namespace DoasUI.Docking
 			if (radioButtonLink.Checked)
 			{
 				comboBoxCoeffLink.Enabled = true;
-				cmMode = DoasFitReferenceInfo.CoefficientMode.CM_LINK;
+				cmMode = DoasFitReferenceInfo.CoefficientMode.Linked;
 				// Selects the first target so that Link does not return null right after switching
 				// to link mode, as long as targets exist.
 				if (comboBoxCoeffLink.SelectedItem == null && comboBoxCoeffLink.Items.Count > 0)
@@ -341,9 +341,9 @@ namespace DoasUI.Docking
 			if (radioButtonLimit.Checked)
 			{
 				if (checkBoxCoeffLimitHard.Checked)
-					cmMode = DoasFitReferenceInfo.CoefficientMode.CM_LIMIT_HARD;
+					cmMode = DoasFitReferenceInfo.CoefficientMode.LimitHard;
 				else
-					cmMode = DoasFitReferenceInfo.CoefficientMode.CM_LIMIT_SOFT;
+					cmMode = DoasFitReferenceInfo.CoefficientMode.LimitSoft;
 			}
 		}
 
@@ -493,11 +493,11 @@ namespace DoasUI.Docking
 
 				switch (cmMode)
 				{
-					case DoasFitReferenceInfo.CoefficientMode.CM_NORMAL: radioButtonNormal.Checked = true; break;
-					case DoasFitReferenceInfo.CoefficientMode.CM_FIXED: radioButtonFixed.Checked = true; break;
-					case DoasFitReferenceInfo.CoefficientMode.CM_LIMIT_HARD: radioButtonLimit.Checked = true; checkBoxCoeffLimitHard.Checked = true; break;
-					case DoasFitReferenceInfo.CoefficientMode.CM_LIMIT_SOFT: radioButtonLimit.Checked = true; checkBoxCoeffLimitHard.Checked = false; break;
-					case DoasFitReferenceInfo.CoefficientMode.CM_LINK: radioButtonLink.Checked = true; break;
+					case DoasFitReferenceInfo.CoefficientMode.Normal: radioButtonNormal.Checked = true; break;
+					case DoasFitReferenceInfo.CoefficientMode.Fixed: radioButtonFixed.Checked = true; break;
+					case DoasFitReferenceInfo.CoefficientMode.LimitHard: radioButtonLimit.Checked = true; checkBoxCoeffLimitHard.Checked = true; break;
+					case DoasFitReferenceInfo.CoefficientMode.LimitSoft: radioButtonLimit.Checked = true; checkBoxCoeffLimitHard.Checked = false; break;
+					case DoasFitReferenceInfo.CoefficientMode.Linked: radioButtonLink.Checked = true; break;
 				}
 			}
 		}

@@ -161,7 +161,7 @@ namespace DoasUI.Docking
 			this.fitReferenceParameterPropertiesCoeff.LinkTargets = new string[0];
 			this.fitReferenceParameterPropertiesCoeff.Location = new System.Drawing.Point(0, 0);
 			this.fitReferenceParameterPropertiesCoeff.LowValue = 0;
-			this.fitReferenceParameterPropertiesCoeff.Mode = DoasCore.Math.DoasFitReferenceInfo.CoefficientMode.eFlex;
+			this.fitReferenceParameterPropertiesCoeff.Mode = DoasCore.Math.DoasFitReferenceInfo.CoefficientMode.Normal;
 			this.fitReferenceParameterPropertiesCoeff.Name = "fitReferenceParameterPropertiesCoeff";
 			this.fitReferenceParameterPropertiesCoeff.Size = new System.Drawing.Size(200, 278);
 			this.fitReferenceParameterPropertiesCoeff.TabIndex = 0;
@@ -186,7 +186,7 @@ namespace DoasUI.Docking
 			this.fitReferenceParameterPropertiesShift.LinkTargets = new string[0];
 			this.fitReferenceParameterPropertiesShift.Location = new System.Drawing.Point(0, 0);
 			this.fitReferenceParameterPropertiesShift.LowValue = 0;
-			this.fitReferenceParameterPropertiesShift.Mode = DoasCore.Math.DoasFitReferenceInfo.CoefficientMode.eFlex;
+			this.fitReferenceParameterPropertiesShift.Mode = DoasCore.Math.DoasFitReferenceInfo.CoefficientMode.Normal;
 			this.fitReferenceParameterPropertiesShift.Name = "fitReferenceParameterPropertiesShift";
 			this.fitReferenceParameterPropertiesShift.Size = new System.Drawing.Size(200, 278);
 			this.fitReferenceParameterPropertiesShift.TabIndex = 1;
@@ -211,7 +211,7 @@ namespace DoasUI.Docking
 			this.fitReferenceParameterPropertiesSqueeze.LinkTargets = new string[0];
 			this.fitReferenceParameterPropertiesSqueeze.Location = new System.Drawing.Point(0, 0);
 			this.fitReferenceParameterPropertiesSqueeze.LowValue = 0;
-			this.fitReferenceParameterPropertiesSqueeze.Mode = DoasCore.Math.DoasFitReferenceInfo.CoefficientMode.eFlex;
+			this.fitReferenceParameterPropertiesSqueeze.Mode = DoasCore.Math.DoasFitReferenceInfo.CoefficientMode.Normal;
 			this.fitReferenceParameterPropertiesSqueeze.Name = "fitReferenceParameterPropertiesSqueeze";
 			this.fitReferenceParameterPropertiesSqueeze.Size = new System.Drawing.Size(200, 278);
 			this.fitReferenceParameterPropertiesSqueeze.TabIndex = 1;
@@ -271,24 +271,24 @@ namespace DoasUI.Docking
 		{
 			// The coefficient, shift and squeeze values are each written as six values: default,
 			// fixed, low limit, high limit, link, then mode.
-			dfriInfo.SetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient,fitReferenceParameterPropertiesCoeff.DefaultValue);
-			dfriInfo.SetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient, fitReferenceParameterPropertiesCoeff.FixedValue);
-			dfriInfo.SetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient, fitReferenceParameterPropertiesCoeff.LowValue);
-			dfriInfo.SetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient, fitReferenceParameterPropertiesCoeff.HighValue);
-			dfriInfo.SetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient, fitReferenceParameterPropertiesCoeff.Link);
-			dfriInfo.SetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient, fitReferenceParameterPropertiesCoeff.Mode);
-			dfriInfo.SetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift, fitReferenceParameterPropertiesShift.DefaultValue);
-			dfriInfo.SetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift, fitReferenceParameterPropertiesShift.FixedValue);
-			dfriInfo.SetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift, fitReferenceParameterPropertiesShift.LowValue);
-			dfriInfo.SetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift, fitReferenceParameterPropertiesShift.HighValue);
-			dfriInfo.SetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift, fitReferenceParameterPropertiesShift.Link);
-			dfriInfo.SetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift, fitReferenceParameterPropertiesShift.Mode);
-			dfriInfo.SetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze,fitReferenceParameterPropertiesSqueeze.DefaultValue);
-			dfriInfo.SetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze, fitReferenceParameterPropertiesSqueeze.FixedValue);
-			dfriInfo.SetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze, fitReferenceParameterPropertiesSqueeze.LowValue);
-			dfriInfo.SetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze, fitReferenceParameterPropertiesSqueeze.HighValue);
-			dfriInfo.SetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze, fitReferenceParameterPropertiesSqueeze.Link);
-			dfriInfo.SetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze, fitReferenceParameterPropertiesSqueeze.Mode);
+			dfriInfo.SetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient,fitReferenceParameterPropertiesCoeff.DefaultValue);
+			dfriInfo.SetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient, fitReferenceParameterPropertiesCoeff.FixedValue);
+			dfriInfo.SetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient, fitReferenceParameterPropertiesCoeff.LowValue);
+			dfriInfo.SetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient, fitReferenceParameterPropertiesCoeff.HighValue);
+			dfriInfo.SetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient, fitReferenceParameterPropertiesCoeff.Link);
+			dfriInfo.SetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient, fitReferenceParameterPropertiesCoeff.Mode);
+			dfriInfo.SetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift, fitReferenceParameterPropertiesShift.DefaultValue);
+			dfriInfo.SetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift, fitReferenceParameterPropertiesShift.FixedValue);
+			dfriInfo.SetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift, fitReferenceParameterPropertiesShift.LowValue);
+			dfriInfo.SetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift, fitReferenceParameterPropertiesShift.HighValue);
+			dfriInfo.SetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift, fitReferenceParameterPropertiesShift.Link);
+			dfriInfo.SetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift, fitReferenceParameterPropertiesShift.Mode);
+			dfriInfo.SetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze,fitReferenceParameterPropertiesSqueeze.DefaultValue);
+			dfriInfo.SetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze, fitReferenceParameterPropertiesSqueeze.FixedValue);
+			dfriInfo.SetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze, fitReferenceParameterPropertiesSqueeze.LowValue);
+			dfriInfo.SetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze, fitReferenceParameterPropertiesSqueeze.HighValue);
+			dfriInfo.SetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze, fitReferenceParameterPropertiesSqueeze.Link);
+			dfriInfo.SetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze, fitReferenceParameterPropertiesSqueeze.Mode);
 		}
 
 		/// <summary>
@@ -339,28 +339,28 @@ namespace DoasUI.Docking
 				// In each tab the target list is filled before Link is assigned from the
 				// reference.
 				fitReferenceParameterPropertiesCoeff.LinkTargets = arrayStringTargets;
-				fitReferenceParameterPropertiesCoeff.DefaultValue = dfriInfo.GetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient);
-				fitReferenceParameterPropertiesCoeff.FixedValue = dfriInfo.GetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient);
-				fitReferenceParameterPropertiesCoeff.LowValue = dfriInfo.GetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient);
-				fitReferenceParameterPropertiesCoeff.HighValue = dfriInfo.GetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient);
-				fitReferenceParameterPropertiesCoeff.Link = dfriInfo.GetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient);
-				fitReferenceParameterPropertiesCoeff.Mode = dfriInfo.GetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eCoefficient);
+				fitReferenceParameterPropertiesCoeff.DefaultValue = dfriInfo.GetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient);
+				fitReferenceParameterPropertiesCoeff.FixedValue = dfriInfo.GetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient);
+				fitReferenceParameterPropertiesCoeff.LowValue = dfriInfo.GetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient);
+				fitReferenceParameterPropertiesCoeff.HighValue = dfriInfo.GetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient);
+				fitReferenceParameterPropertiesCoeff.Link = dfriInfo.GetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient);
+				fitReferenceParameterPropertiesCoeff.Mode = dfriInfo.GetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Coefficient);
 
 				fitReferenceParameterPropertiesShift.LinkTargets = arrayStringTargets;
-				fitReferenceParameterPropertiesShift.DefaultValue = dfriInfo.GetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift);
-				fitReferenceParameterPropertiesShift.FixedValue = dfriInfo.GetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift);
-				fitReferenceParameterPropertiesShift.LowValue = dfriInfo.GetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift);
-				fitReferenceParameterPropertiesShift.HighValue = dfriInfo.GetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift);
-				fitReferenceParameterPropertiesShift.Link = dfriInfo.GetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift);
-				fitReferenceParameterPropertiesShift.Mode = dfriInfo.GetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eShift);
+				fitReferenceParameterPropertiesShift.DefaultValue = dfriInfo.GetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift);
+				fitReferenceParameterPropertiesShift.FixedValue = dfriInfo.GetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift);
+				fitReferenceParameterPropertiesShift.LowValue = dfriInfo.GetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift);
+				fitReferenceParameterPropertiesShift.HighValue = dfriInfo.GetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift);
+				fitReferenceParameterPropertiesShift.Link = dfriInfo.GetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift);
+				fitReferenceParameterPropertiesShift.Mode = dfriInfo.GetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Shift);
 
 				fitReferenceParameterPropertiesSqueeze.LinkTargets = arrayStringTargets;
-				fitReferenceParameterPropertiesSqueeze.DefaultValue = dfriInfo.GetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze);
-				fitReferenceParameterPropertiesSqueeze.FixedValue = dfriInfo.GetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze);
-				fitReferenceParameterPropertiesSqueeze.LowValue = dfriInfo.GetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze);
-				fitReferenceParameterPropertiesSqueeze.HighValue = dfriInfo.GetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze);
-				fitReferenceParameterPropertiesSqueeze.Link = dfriInfo.GetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze);
-				fitReferenceParameterPropertiesSqueeze.Mode = dfriInfo.GetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.eSqueeze);
+				fitReferenceParameterPropertiesSqueeze.DefaultValue = dfriInfo.GetCoefficientDefault(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze);
+				fitReferenceParameterPropertiesSqueeze.FixedValue = dfriInfo.GetCoefficientFixed(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze);
+				fitReferenceParameterPropertiesSqueeze.LowValue = dfriInfo.GetCoefficientLowLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze);
+				fitReferenceParameterPropertiesSqueeze.HighValue = dfriInfo.GetCoefficientHighLimit(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze);
+				fitReferenceParameterPropertiesSqueeze.Link = dfriInfo.GetCoefficientLink(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze);
+				fitReferenceParameterPropertiesSqueeze.Mode = dfriInfo.GetCoefficientMode(DoasCore.Math.DoasFitReferenceInfo.Coefficients.Squeeze);
 			}
 		}
 	}

@@ -4,15 +4,8 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using DoasCore.Display;
 using DoasCore.Spectra;
-using DoasCore.Methods;
-using DoasCore.Methods.Calibrate;
 using DoasCore.IO;
-using DoasCore.Evaluations;
-using DoasCore.Fit;
-using DoasCore.FraunhoferReference;
-using DoasUI.Diagnostics;
 using DoasCore.Math;
 using Wavelength = System.Double;
 using OpticalDepth = System.Double;

@@ -86,15 +86,15 @@ namespace DoasUI.Docking
 
 		object[,] objModifiers = 
 		{
-			{"", User32.KeyModifiers.NONE},
-			{"Shift+", User32.KeyModifiers.SHIFT},
-			{"Ctrl+", User32.KeyModifiers.CONTROL},
-			{"Windows+", User32.KeyModifiers.WIN},
-			{"Shift+Ctrl+", User32.KeyModifiers.SHIFT|User32.KeyModifiers.CONTROL},
-			{"Shift+Alt+", User32.KeyModifiers.SHIFT|User32.KeyModifiers.ALT},
-			{"Shift+Windows+", User32.KeyModifiers.SHIFT|User32.KeyModifiers.WIN},
-			{"Ctrl+Alt+", User32.KeyModifiers.CONTROL|User32.KeyModifiers.ALT},
-			{"Shift+Ctrl+Alt+", User32.KeyModifiers.SHIFT|User32.KeyModifiers.CONTROL|User32.KeyModifiers.ALT}
+			{"", User32.KeyModifiers.None},
+			{"Shift+", User32.KeyModifiers.Shift},
+			{"Ctrl+", User32.KeyModifiers.Control},
+			{"Windows+", User32.KeyModifiers.Windows},
+			{"Shift+Ctrl+", User32.KeyModifiers.Shift|User32.KeyModifiers.Control},
+			{"Shift+Alt+", User32.KeyModifiers.Shift|User32.KeyModifiers.Alt},
+			{"Shift+Windows+", User32.KeyModifiers.Shift|User32.KeyModifiers.Windows},
+			{"Ctrl+Alt+", User32.KeyModifiers.Control|User32.KeyModifiers.Alt},
+			{"Shift+Ctrl+Alt+", User32.KeyModifiers.Shift|User32.KeyModifiers.Control|User32.KeyModifiers.Alt}
 		};
 
 

@@ -5,8 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Crownwood.Magic.Docking;
 using DoasCore.Script;
-using DoasCore.MathLibrary;
-using DoasCore.Specs;
 using DoasCore.HMI;
 using DoasCore.Device;
 using DoasCore.Spectra;
@@ -375,7 +373,7 @@ namespace DoasUI.Docking
 					}
 					else
 					{
-						Console.WriteLine("Error Message: " + ex.Message);
+						System.Console.WriteLine("Error Message: " + ex.Message);
 					}
 				}
 			}
@@ -557,7 +555,7 @@ namespace DoasUI.Docking
 		public void StopScript()
 		{
 			// send stop command
-			Console.WriteLine("--- Trying to stop the script. Please wait...");
+			System.Console.WriteLine("--- Trying to stop the script. Please wait...");
 			DoasCore.Script.Script.StopAllScripts = true;
 			timerStopScript.Enabled = true;
 		}
@@ -750,7 +748,7 @@ namespace DoasUI.Docking
 					ArrayList scriptArray = new ArrayList();
 
 					// filling the array: cut each line and set new relative path
-					arrayScriptFile = szData.Split(Console.Out.NewLine.ToCharArray());
+					arrayScriptFile = szData.Split(System.Console.Out.NewLine.ToCharArray());
 					
 					for (int i = 0; i < arrayScriptFile.Length; i++)
 					{

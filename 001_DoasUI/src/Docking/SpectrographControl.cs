@@ -80,7 +80,7 @@ namespace DoasUI.Docking
 		#region Component Designer generated code
 		private DoasCore.Utils.IConfiguration confUserDevice=DoasCore.Utils.ConfigurationFactory.CreateConfiguration(typeof(DoasCore.Device.Spectrograph).Assembly);		
 		private DoasCore.Utils.IConfiguration confUser=DoasCore.Utils.ConfigurationFactory.CreateConfiguration(typeof(DoasUI.MainForm).Assembly);
-		private DoasCore.Utils.IConfiguration confMachineDevice=DoasCore.Utils.ConfigurationFactory.CreateConfiguration(DoasCore.Utils.ConfigurationBase.MachineConfig, typeof(DoasCore.Device.Spectrograph).Assembly);		
+		private DoasCore.Utils.IConfiguration confMachineDevice=DoasCore.Utils.ConfigurationFactory.CreateConfiguration(DoasCore.Utils.ConfigurationBase.LocalMachine, typeof(DoasCore.Device.Spectrograph).Assembly);		
 		
 		/// <summary>
 		/// Required method for Designer support - do not modify
@@ -646,9 +646,9 @@ namespace DoasUI.Docking
 
 			if (bDoNotRescale)
 			{
-				// Absolute mode with the current spectrum's Max and Min freezes the axis for
+				// Fixed mode with the current spectrum's Max and Min freezes the axis for
 				// following acquisitions.
-				DoasCore.Spectra.Specbar.CurrentSpectrum.ChartYAxis = DoasCore.Spectra.ChartAxisMode.Absolute;
+				DoasCore.Spectra.Specbar.CurrentSpectrum.ChartYAxis = DoasCore.Spectra.ChartAxisMode.Fixed;
 				
 				// Define range for further acquisitions ..
 
@@ -657,8 +657,8 @@ namespace DoasUI.Docking
 			}
 			else
 			{
-				// Zero limits with AutoSpectrum leave the range to the chart's own scaling.
-				DoasCore.Spectra.Specbar.CurrentSpectrum.ChartYAxis = DoasCore.Spectra.ChartAxisMode.AutoSpectrum;
+				// Zero limits with Auto leave the range to the chart's own scaling.
+				DoasCore.Spectra.Specbar.CurrentSpectrum.ChartYAxis = DoasCore.Spectra.ChartAxisMode.Auto;
 				DoasCore.Spectra.Specbar.CurrentSpectrum.ChartYAxisMax=0;
 				DoasCore.Spectra.Specbar.CurrentSpectrum.ChartYAxisMin=0;
 		

@@ -7,9 +7,6 @@ using System.ComponentModel;
 using DoasCore.Spectra;
 using DoasCore.Math;
 using DoasCore.Math.Fit;
-using DoasCore.Analysis;
-using DoasCore.Acquisition;
-using DoasCore.Acquisition.Devices;
 using DoasUI.Tools;
 
 namespace DoasUI.Tools {
