@@ -54,7 +54,7 @@ namespace DoasCore.Device
 			// a missing AutoScan driver surfaces as DeviceNotPresent.
 			try {
 			// create the AutoScan driver
-				typeActiveXAutoScan = Type.GetTypeFromProgID ("WinDoasCALBERIA.DoasScan");
+				typeActiveXAutoScan = ComType.FromProgID("WinDoasCALBERIA.DoasScan");
 				objActiveXAutoScan = Activator.CreateInstance (typeActiveXAutoScan);
 			} catch (Exception e) {
 				throw new DeviceNotPresent(e);

@@ -70,7 +70,7 @@ namespace DoasCore.Device {
 				// The controller is created by a fixed ProgID, independent of the one given to the
 				// base class.
 				string szProgID = "WinDoasController.Controller";
-				typeActiveXHMTController = Type.GetTypeFromProgID(szProgID);
+				typeActiveXHMTController = ComType.FromProgID(szProgID);
 				this.objActiveXHMTController = System.Activator.CreateInstance(typeActiveXHMTController);
 			} catch (Exception) { 
 				sdsCALBERIAStatus = SerialDeviceStatus.Error;
@@ -81,15 +81,15 @@ namespace DoasCore.Device {
 			try {
 				string szProgID = null;
 				szProgID = "WinDoasPID.DoasPID"; 
-                typeActiveXPID = Type.GetTypeFromProgID(szProgID);
+                typeActiveXPID = ComType.FromProgID(szProgID);
                 this.objActiveXPID = System.Activator.CreateInstance(typeActiveXPID);
 
 				szProgID = "WinDoasADCDAC.DoasADCDAC"; 
-				typeActiveXADCDAC = Type.GetTypeFromProgID(szProgID);
+				typeActiveXADCDAC = ComType.FromProgID(szProgID);
 				this.objActiveXADCDAC = System.Activator.CreateInstance(typeActiveXADCDAC);
 
 				szProgID = "WinDoasPort.DoasPort"; 
-				typeActiveXPort = Type.GetTypeFromProgID(szProgID);
+				typeActiveXPort = ComType.FromProgID(szProgID);
 				this.objActiveXPort = System.Activator.CreateInstance(typeActiveXPort);
 				// Port and motor components must report a successful Init; a false result is
 				// turned into an exception and then into DeviceNotPresent, leaving later
@@ -98,7 +98,7 @@ namespace DoasCore.Device {
 				if (!bSuc)	throw new Exception("The CALBERIA component with ProgID: " + szProgID + " caused an error!");
 
 				szProgID = "WinDoasMotor.DoasMotor"; 
-				typeActiveXMotor = Type.GetTypeFromProgID(szProgID);
+				typeActiveXMotor = ComType.FromProgID(szProgID);
 				this.objActiveXMotor = System.Activator.CreateInstance(typeActiveXMotor);
 				bSuc = Convert.ToBoolean(typeActiveXMotor.InvokeMember("Init", BindingFlags.InvokeMethod, null, objActiveXMotor, null));
 				if (!bSuc)	throw new Exception("The CALBERIA component with ProgID: " + szProgID + " caused an error!");

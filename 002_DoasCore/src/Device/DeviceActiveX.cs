@@ -58,7 +58,7 @@ namespace DoasCore.Device
                 szProgID = value;
                 try
                 {
-                    typeActiveX = Type.GetTypeFromProgID(szProgID);
+                    typeActiveX = ComType.FromProgID(szProgID);
                     objActiveX = Activator.CreateInstance(typeActiveX);
 
                 }

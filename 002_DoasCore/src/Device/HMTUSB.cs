@@ -63,7 +63,7 @@ namespace DoasCore.Device {
 				try {
 					// Any failure here, including an unregistered ProgID, is rethrown below as
 					// DeviceNotPresent.
-					typeActiveX = Type.GetTypeFromProgID(szProgID);
+					typeActiveX = ComType.FromProgID(szProgID);
 					this.objActiveX = System.Activator.CreateInstance(typeActiveX);
 
 					// Check the address of the USB device in the registry and try to guess its the same
