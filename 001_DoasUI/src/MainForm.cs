@@ -2,6 +2,8 @@ using System;
 using System.Windows.Forms;
 using Crownwood.Magic.Docking;
 using DoasCore.HMI;
+using DoasCore.Spectra;
+using DoasUI.Chart;
 using DoasUI.Docking;
 
 namespace DoasUI
@@ -20,6 +22,10 @@ namespace DoasUI
 		private FitSequence fitSequence;
 		private Tools.ProgressBar progressBar;
 		private Info.LogoDisplay logoDisplay;
+		private SpectrumChart spectrumChart;
+		private PropertyGrid gridSpectrum = new PropertyGrid();
+		private PropertyGrid gridStatistics = new PropertyGrid();
+		private PropertyGrid gridFitResults = new PropertyGrid();
 
 		public MainForm()
 		{
@@ -29,9 +35,10 @@ namespace DoasUI
 			MenuItem menuCalibration = new MenuItem("&Calibration Assistant...", new EventHandler(OnCalibrationAssistant));
 			Menu = new MainMenu(new MenuItem[] { new MenuItem("&Tools", new MenuItem[] { menuCalibration }) });
 
+			spectrumChart = new SpectrumChart();
+			spectrumChart.Dock = DockStyle.Fill;
+			Controls.Add(spectrumChart);
 			logoDisplay = new Info.LogoDisplay();
-			logoDisplay.Dock = DockStyle.Fill;
-			Controls.Add(logoDisplay);
 
 			progressBar = new Tools.ProgressBar();
 			progressBar.Dock = DockStyle.Bottom;
@@ -52,10 +59,68 @@ namespace DoasUI
 			dockingManager.Contents.Add(spectrographControl, "Spectrograph");
 			dockingManager.Contents.Add(adcControl, "ADC");
 			dockingManager.Contents.Add(fitSequence, "Fit Sequence");
+			dockingManager.Contents.Add(PropertiesPanel(), "Properties");
+			dockingManager.Contents.Add(logoDisplay, "Status");
 			quickScripts.ScriptControl = scriptControl;
 			adcControl.Device = DoasCore.Device.Device.Create() as DoasCore.Device.IADC;
 
 			UserInterfaceWriter.StatusChangedEvent += new HMIMessageHandler(OnStatusChanged);
+			Specbar.Spectra.SpectraAddedEvent += new SpectraEventHandler(OnSpectrumAdded);
+			Specbar.Spectra.SpectraRemovedEvent += new SpectraEventHandler(OnSpectrumRemoved);
+			Specbar.Spectra.SpectraPrimaryChangedEvent += new SpectraEventHandler(OnPrimaryChanged);
+			spectrumChart.SelectedSpectrumChangedEvent += new SpectrumChart.SpectrumChartChanged(OnSelectedSpectrumChanged);
+			foreach (ISpectrum spec in Specbar.Spectra.Values)
+				spectrumChart.AddSpectrumChart(spec);
+		}
+
+		// the selected spectrum, its statistics and fit results, and its prioritized properties
+		private Control PropertiesPanel()
+		{
+			Tools.PriotizedSpectrumPropertyTab.PropertiesOrder = new string[] {
+				"Name", "NChannel", "Max", "Min", "Average", "Marker", "MathLow", "MathHigh", "StartDateAndTime", "NumScans", "ExposureTime" };
+			gridSpectrum.PropertyTabs.AddTabType(typeof(Tools.PriotizedSpectrumPropertyTab));
+			TabControl tabs = new TabControl();
+			foreach (PropertyGrid grid in new PropertyGrid[] { gridSpectrum, gridStatistics, gridFitResults })
+			{
+				TabPage page = new TabPage(grid == gridSpectrum ? "Spectrum" : grid == gridStatistics ? "Statistics" : "Fit Results");
+				grid.Dock = DockStyle.Fill;
+				page.Controls.Add(grid);
+				tabs.TabPages.Add(page);
+			}
+			return tabs;
+		}
+
+		private void OnSpectrumAdded(ISpectraCollection scSender, string szKey, ISpectrum specData)
+		{
+			spectrumChart.AddSpectrumChart(specData);
+		}
+
+		private void OnSpectrumRemoved(ISpectraCollection scSender, string szKey, ISpectrum specData)
+		{
+			spectrumChart.RemoveSpectrumChart(specData);
+		}
+
+		private void OnPrimaryChanged(ISpectraCollection scSender, string szKey, ISpectrum specData)
+		{
+			ShowProperties(specData);
+		}
+
+		private void OnSelectedSpectrumChanged(ISpectrum specData)
+		{
+			Specbar.CurrentSpectrum = specData;
+			ShowProperties(specData);
+		}
+
+		private void ShowProperties(ISpectrum specData)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new SpectrumChangedEventHandler(ShowProperties), new object[] { specData });
+				return;
+			}
+			gridSpectrum.SelectedObject = specData;
+			gridStatistics.SelectedObject = specData == null ? null : new Tools.SpectrumStatistics(specData);
+			gridFitResults.SelectedObject = specData == null ? null : new Tools.SpectrumFitResults(specData);
 		}
 
 		private void OnStatusChanged(object objSender, string szStatus)
@@ -80,8 +145,11 @@ namespace DoasUI
 		protected override void OnClosed(EventArgs e)
 		{
 			UserInterfaceWriter.StatusChangedEvent -= new HMIMessageHandler(OnStatusChanged);
+			Specbar.Spectra.SpectraAddedEvent -= new SpectraEventHandler(OnSpectrumAdded);
+			Specbar.Spectra.SpectraRemovedEvent -= new SpectraEventHandler(OnSpectrumRemoved);
+			Specbar.Spectra.SpectraPrimaryChangedEvent -= new SpectraEventHandler(OnPrimaryChanged);
 			console.RestoreSystemConsole();
-			foreach (Control panel in new Control[] { scriptControl, quickScripts, spectrographControl, adcControl, fitSequence, progressBar, console })
+			foreach (Control panel in new Control[] { scriptControl, quickScripts, spectrographControl, adcControl, fitSequence, progressBar, console, spectrumChart })
 				panel.Dispose();
 			base.OnClosed(e);
 		}

@@ -107,14 +107,15 @@ namespace DoasTests
 		[Fact]
 		public void J29_ConsoleReadLineGetsTheLineHandedIn()
 		{
-			HMIMessageHandler answer = (sender, text) => ((UserInterfaceReader)sender).LineBuffer = "typed line";
-			UserInterfaceReader.QueryLineInputEvent += answer;
+			// the handler stands for the console panel (main windows of other tests are set aside meanwhile)
+			HMIMessageHandler panels = UserInterfaceReader.QueryLineInputEvent;
+			UserInterfaceReader.QueryLineInputEvent = (sender, text) => ((UserInterfaceReader)sender).LineBuffer = "typed line";
 			try
 			{
 				Assert.Null(Run("miniscript:var line = System.Console.ReadLine(); print('got ' + line);"));
 				Assert.Contains("got typed line", Output);
 			}
-			finally { UserInterfaceReader.QueryLineInputEvent -= answer; }
+			finally { UserInterfaceReader.QueryLineInputEvent = panels; }
 		}
 
 		[Fact]

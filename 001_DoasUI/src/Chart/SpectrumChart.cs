@@ -466,7 +466,7 @@ namespace DoasUI.Chart
                             chart.AddDataSet(specData.ObjectKey, specData.Intensity, specData.ChartDrawStyle);
                         }
 
-                        if (specData.Overlays.Count > 0 && specData.OverlayMode == OverlayMode.Normalized)
+                        if (specData.Overlays.Count > 0 && specData.OverlayMode == OverlayMode.RescaleOverlay)
                         {
                             chart.DrawNormalized = true;
                         }
