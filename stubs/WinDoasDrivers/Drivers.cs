@@ -30,8 +30,8 @@ namespace WinDoasDrivers
 		/// <summary>Relative lamp intensity at channel i of n (0..1).</summary>
 		public static double Profile(int i, int n)
 		{
-			double x = (i - n / 2.0) / (n / 3.0);
-			return 0.2 + 0.8 * Math.Exp(-x * x);
+			double x = (i - n / 3.0) / (n / 3.0);
+			return 0.2 + 0.6 * Math.Exp(-x * x) + 0.2 * i / n;
 		}
 
 		public bool Scan(ISpectrum spectrum, int scans, double exposure)
@@ -117,7 +117,8 @@ namespace WinDoasDrivers
 		public string Device { get; private set; }
 		public int Baud { get; private set; }
 		public bool Init() { return true; }
-		public bool SetCommProperties(string device, int baud) { Device = device; Baud = baud; return true; }
+		// there is no controller without a port to reach it
+		public bool SetCommProperties(string device, int baud) { Device = device; Baud = baud; return !string.IsNullOrEmpty(device); }
 	}
 
 	[ComVisible(true), ProgId("WinDoasPID.DoasPID")]
