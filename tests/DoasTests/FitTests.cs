@@ -87,7 +87,7 @@ namespace DoasTests
 		}
 
 		// I = exp(poly) * exp(-(c1 sigma1 + c2 sigma2(shifted))) over 400..440 nm
-		private static Spectrum Measurement(double c1, double c2, double shift2)
+		internal static Spectrum Measurement(double c1, double c2, double shift2)
 		{
 			Spectrum spec = Calibrated(400);
 			for (int i = 0; i < 400; i++)
@@ -100,7 +100,7 @@ namespace DoasTests
 			return spec;
 		}
 
-		private static DoasFit Scenario(out DoasFitReferenceInfo first, out DoasFitReferenceInfo second)
+		internal static DoasFit Scenario(out DoasFitReferenceInfo first, out DoasFitReferenceInfo second)
 		{
 			DoasFit fit = new DoasFit();
 			first = new DoasFitReferenceInfo(Reference("ref1", Sigma1));

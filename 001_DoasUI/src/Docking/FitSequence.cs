@@ -288,6 +288,7 @@ namespace DoasUI.Docking
 			this.buttonStart.Size = new System.Drawing.Size(80, 64);
 			this.buttonStart.TabIndex = 1;
 			this.buttonStart.Text = "Start";
+			this.buttonStart.Click += new System.EventHandler(this.buttonStart_Click);
 			// 
 			// openFileDialogFitScenario
 			// 
@@ -358,6 +359,55 @@ namespace DoasUI.Docking
 		}
 		#endregion
 		#region GUI
+		/// <summary>
+		/// Fits the checked entries of the spectra list (files or keys of the open spectra), or
+		/// the auto file name series where that tab is enabled, with the scenario, and appends
+		/// each result to the result file.
+		/// </summary>
+		private void buttonStart_Click(object sender, System.EventArgs e)
+		{
+			try
+			{
+				if ( textBoxFitScenario.Text.Length == 0 )
+					throw new Exception("No fit scenario selected!");
+				DoasFit dfFit = DoasFit.Open(textBoxFitScenario.Text);
+
+				if ( tabControlMode.SelectedTab == tabPage3 && checkBoxEnableAutoFileName.Checked )
+				{
+					ISpectrum specData;
+					while ( (specData = afnOpen.Open()) != null )
+						FitSpectrum(dfFit, specData);
+				}
+				else
+					foreach ( ListViewItem lvi in listViewFiles.Items )
+						if ( lvi.Checked )
+							FitSpectrum(dfFit, DoasCore.Spectra.Specbar.Spectra.Contains(lvi.Text) ?
+								(ISpectrum)DoasCore.Spectra.Specbar.Spectra[lvi.Text] : new SpectrumFile().Open(lvi.Text));
+			}
+			catch ( Exception ex )
+			{
+				DoasCore.Utils.ExceptionHandling.ExceptionInfoForm infoform = new DoasCore.Utils.ExceptionHandling.ExceptionInfoForm(new DoasCore.Utils.ExceptionHandling.ExceptionInfo(ex));
+				infoform.ShowDialog();
+			}
+		}
+
+		private void FitSpectrum(DoasFit dfFit, ISpectrum specData)
+		{
+			if ( !dfFit.DoFit(specData) )
+				throw new Exception("Fitting " + specData.Name + " failed: " + dfFit.ErrorText);
+			if ( textBoxFitResult.Text.Length > 0 )
+				dfFit.AppendResultToFile(textBoxFitResult.Text);
+			foreach ( DoasFitReferenceInfo dfri in dfFit.ReferencesInfo )
+			{
+				if ( checkBoxShowCoeff.Checked )
+					System.Console.WriteLine(specData.Name + " " + dfri.ObjectKey + " coefficient: " + dfri.FitCoefficient + " +/- " + dfri.FitCoefficientError);
+				if ( checkBoxShowShift.Checked )
+					System.Console.WriteLine(specData.Name + " " + dfri.ObjectKey + " shift: " + dfri.Shift + " +/- " + dfri.ShiftError);
+				if ( checkBoxShowSqueeze.Checked )
+					System.Console.WriteLine(specData.Name + " " + dfri.ObjectKey + " squeeze: " + dfri.Squeeze + " +/- " + dfri.SqueezeError);
+			}
+		}
+
 		private void buttonBrowseFitScenario_Click(object sender, System.EventArgs e)
 		{
 			// On cancel the current path is left as it is.

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using Crownwood.Magic.Controls;
+using DoasCore.IO;
+using DoasCore.Math;
+using DoasCore.Math.Fit;
+using DoasCore.Spectra;
+using DoasCore.Utils;
+using DoasCore.Utils.ExceptionHandling;
+using DoasUI.Docking;
+using DoasUI.Tools;
+using Xunit;
+
+namespace DoasTests
+{
+	public class WorkflowTests : Licensed
+	{
+		/// <summary>Closes the modal dialogs that open while it runs and keeps their text.</summary>
+		private sealed class DialogCloser : IDisposable
+		{
+			public readonly List<string> Texts = new List<string>();
+			private readonly Timer timer = new Timer();
+
+			public DialogCloser()
+			{
+				timer.Interval = 200;
+				timer.Tick += (s, e) =>
+				{
+					foreach (Form form in new List<Form>(EnumerateForms()))
+						if (form is ExceptionInfoForm || form.GetType().Name.Contains("MessageBox"))
+						{
+							Texts.Add(form is ExceptionInfoForm ? ((ExceptionInfoForm)form).Details : form.Text + " " + string.Join(" ", Labels(form)));
+							form.Close();
+						}
+				};
+				timer.Start();
+			}
+
+			private static IEnumerable<Form> EnumerateForms()
+			{
+				foreach (Form form in Application.OpenForms)
+					yield return form;
+			}
+
+			private static IEnumerable<string> Labels(Control parent)
+			{
+				foreach (Control child in parent.Controls)
+				{
+					yield return child.Text;
+					foreach (string text in Labels(child))
+						yield return text;
+				}
+			}
+
+			public void Dispose() { timer.Dispose(); }
+		}
+
+		[Fact]
+		public void J26_FitSequenceFitsTheListAndTheSeries()
+		{
+			string dir = Scratch("sequence");
+			DoasFitReferenceInfo first, second;
+			string scenario = Path.Combine(dir, "s.fs");
+			DoasFit.Save(FitTests.Scenario(out first, out second), scenario);
+			string results = Path.Combine(dir, "results.txt");
+			string fileA = Path.Combine(dir, "a.asc"), fileB = Path.Combine(dir, "b.asc");
+			new SpectrumFile().SaveAs(FitTests.Measurement(0.3, 0.8, 0.1), fileA);
+			new SpectrumFile().SaveAs(FitTests.Measurement(0.2, 0.5, 0.1), fileB);
+			Specbar.CloseAllSpectra();
+			FitTests.Measurement(0.1, 0.4, 0.1).Copy(Specbar.NewSpectrum("open"));
+
+			FitSequence panel = new FitSequence();
+			Form host = new Form();
+			host.Controls.Add(panel);
+			host.Show();
+			UiTests.Field<TextBox>(panel, "textBoxFitScenario").Text = scenario;
+			UiTests.Field<TextBox>(panel, "textBoxFitResult").Text = results;
+			ListView list = UiTests.Field<ListView>(panel, "listViewFiles");
+			foreach (string entry in new string[] { fileA, fileB, "open" })
+				list.Items.Add(new ListViewItem(entry) { Checked = true });
+			Button start = UiTests.Field<Button>(panel, "buttonStart");
+			using (DialogCloser dialogs = new DialogCloser())
+			{
+				start.PerformClick();
+				Assert.Empty(dialogs.Texts);
+			}
+			string[] rows = File.ReadAllLines(results);
+			Assert.Equal(4, rows.Length);
+
+			// the auto file name series
+			AutoFileName series = UiTests.Field<AutoFileName>(panel, "afnOpen");
+			series.BasePath = Scratch("series") + Path.DirectorySeparatorChar;
+			series.Prefix = "m";
+			series.Suffix = ".asc";
+			series.NumberOfDigits = 2;
+			series.FilesPerFolder = 0;
+			series.CurrentFileNumber = 0;
+			series.Save(FitTests.Measurement(0.3, 0.8, 0.1));
+			series.Save(FitTests.Measurement(0.3, 0.8, 0.1));
+			series.CurrentFileNumber = 0;
+			UiTests.Field<TabControl>(panel, "tabControlMode").SelectedTab = UiTests.Field<TabPage>(panel, "tabPage3");
+			UiTests.Field<CheckBox>(panel, "checkBoxEnableAutoFileName").Checked = true;
+			start.PerformClick();
+			Assert.Equal(6, File.ReadAllLines(results).Length);
+
+			UiTests.Field<TextBox>(panel, "textBoxFitScenario").Text = "";
+			using (DialogCloser dialogs = new DialogCloser())
+			{
+				start.PerformClick();
+				Assert.Contains(dialogs.Texts, t => t.Contains("No fit scenario selected!"));
+			}
+			host.Close();
+			Specbar.CloseAllSpectra();
+		}
+
+		[Fact]
+		public void J24_ReferencePropertiesDialogEditsTheReference()
+		{
+			DoasFitReferenceInfo info = new DoasFitReferenceInfo();
+			info.ObjectKey = "O3";
+			FitReferenceProperties dialog = new FitReferenceProperties();
+			dialog.LinkTargets = new string[] { "NO2", "O3" };
+			dialog.ReferenceInfo = info;
+			dialog.Show();
+			FitReferenceParameterProperties coefficient = UiTests.Field<FitReferenceParameterProperties>(dialog, "fitReferenceParameterPropertiesCoeff");
+			FitReferenceParameterProperties shift = UiTests.Field<FitReferenceParameterProperties>(dialog, "fitReferenceParameterPropertiesShift");
+			FitReferenceParameterProperties squeeze = UiTests.Field<FitReferenceParameterProperties>(dialog, "fitReferenceParameterPropertiesSqueeze");
+			UiTests.Field<RadioButton>(coefficient, "radioButtonFixed").Checked = true;
+			coefficient.FixedValue = 0.5;
+			UiTests.Field<RadioButton>(shift, "radioButtonLimit").Checked = true;
+			UiTests.Field<CheckBox>(shift, "checkBoxCoeffLimitHard").Checked = true;
+			shift.LowValue = -0.2;
+			shift.HighValue = 0.3;
+			UiTests.Field<RadioButton>(squeeze, "radioButtonLink").Checked = true;
+
+			// Cancel leaves the reference as it was
+			dialog.Close();
+			Assert.Equal(DoasFitReferenceInfo.CoefficientMode.Normal, info.GetCoefficientMode(DoasFitReferenceInfo.Coefficients.Coefficient));
+
+			UiTests.Field<Button>(dialog, "buttonOK").PerformClick();
+			Assert.Equal(DoasFitReferenceInfo.CoefficientMode.Fixed, info.GetCoefficientMode(DoasFitReferenceInfo.Coefficients.Coefficient));
+			Assert.Equal(0.5, info.GetCoefficientFixed(DoasFitReferenceInfo.Coefficients.Coefficient));
+			Assert.Equal(DoasFitReferenceInfo.CoefficientMode.LimitHard, info.GetCoefficientMode(DoasFitReferenceInfo.Coefficients.Shift));
+			Assert.Equal(0.3, info.GetCoefficientHighLimit(DoasFitReferenceInfo.Coefficients.Shift));
+			Assert.Equal(DoasFitReferenceInfo.CoefficientMode.Linked, info.GetCoefficientMode(DoasFitReferenceInfo.Coefficients.Squeeze));
+			Assert.Equal("NO2", info.GetCoefficientLink(DoasFitReferenceInfo.Coefficients.Squeeze));
+		}
+
+		private static CalibrationAssistant Wizard(out WizardControl wizard, params double[] pairs)
+		{
+			CalibrationAssistant assistant = new CalibrationAssistant();
+			assistant.Show();
+			wizard = UiTests.Field<WizardControl>(assistant, "wizardControl");
+			wizard.SelectedIndex = 1;
+			for (int i = 0; i < pairs.Length; i += 2)
+			{
+				UiTests.Field<NumericUpDown>(assistant, "numericUpDownChannel").Value = (decimal)pairs[i];
+				UiTests.Field<ComboBox>(assistant, "comboBoxWavelength").Text = pairs[i + 1].ToString();
+				UiTests.Field<Button>(assistant, "buttonAddData").PerformClick();
+			}
+			return assistant;
+		}
+
+		[Fact]
+		public void J37_CalibrationAssistantFitsAndStoresThePolynomial()
+		{
+			Specbar.CloseAllSpectra();
+			ISpectrum current = Specbar.NewSpectrum("measured");
+			Specbar.CurrentSpectrum = current;
+			MonitoredArrayDouble previousDefault = Spectrum.DefaultCalibPolynomial;
+
+			WizardControl wizard;
+			// wavelength = 300 + 0.1 channel + 0.001 channel^2
+			CalibrationAssistant assistant = Wizard(out wizard, 0, 300.00, 10, 301.10, 20, 302.40, 30, 303.90);
+			UiTests.Field<NumericUpDown>(assistant, "numericUpDownPolyOrder").Value = 2;
+			try
+			{
+				wizard.SelectedIndex = 2;
+				wizard.SelectedIndex = 3;
+				Assert.Equal(3, wizard.SelectedIndex);
+				PolynomialFunction polynomial = UiTests.Field<PolynomialFunction>(assistant, "pfCalib");
+				Assert.Equal(300.0, polynomial.GetCoefficient(0), 6);
+				Assert.Equal(0.1, polynomial.GetCoefficient(1), 8);
+				Assert.Equal(0.001, polynomial.GetCoefficient(2), 10);
+				Assert.NotNull(Specbar.GetSpectrum("Calibration Result"));
+
+				wizard.SelectedIndex = 4;
+				UiTests.Field<CheckBox>(assistant, "checkBoxCurrentSpec").Checked = true;
+				UiTests.Field<CheckBox>(assistant, "checkBoxDefCalib").Checked = true;
+				wizard.SelectedIndex = 5;
+				Assert.Equal(0.1, current.CalibPolynomial[1], 8);
+				Assert.Equal(300.0, Spectrum.DefaultCalibPolynomial[0], 6);
+			}
+			finally
+			{
+				Spectrum.DefaultCalibPolynomial = previousDefault;
+				assistant.Close();
+			}
+
+			CalibrationAssistant tooFew = Wizard(out wizard, 0, 300.00, 10, 301.10);
+			using (DialogCloser dialogs = new DialogCloser())
+			{
+				wizard.SelectedIndex = 2;
+				Assert.Equal(1, wizard.SelectedIndex);
+				Assert.NotEmpty(dialogs.Texts);
+			}
+			tooFew.Close();
+			Specbar.CloseAllSpectra();
+		}
+	}
+}
