@@ -111,6 +111,28 @@ namespace DoasTests
 		}
 
 		[Fact]
+		public void J19_PeaksPyramidsAndCorrelation()
+		{
+			ISpectrum peak = SpecMath.MarkStrongestPeak(Of(0, 1, 5, 9, 5, 1, 0, 0, 0, 0));
+			Assert.Equal(3.0, peak.Marker);
+			Assert.Equal(1, peak.MathLow);
+			Assert.Equal(5, peak.MathHigh);
+
+			// 16 channels down to 8: rows of 16 and 8 values
+			ISpectrum pyramid = SpecMath.GaussPyramid(Of(new double[16]), 8);
+			Assert.Equal(2, pyramid.NumRows);
+			Assert.Equal(8, ((IMonitoredArrayDouble)pyramid.Rows[1]).Count);
+
+			// the correlation of a spike with itself peaks where the spike is
+			ISpectrum correlation = SpecMath.CrossCorrelate(Of(0, 0, 0, 1, 0, 0, 0, 0), Of(0, 0, 0, 0, 1, 0, 0, 0));
+			int best = 0;
+			for (int i = 1; i < 8; i++)
+				if (correlation.Intensity[i] > correlation.Intensity[best])
+					best = i;
+			Assert.Equal(3, best);
+		}
+
+		[Fact]
 		public void J19_CorrelationConvolutionHistogram()
 		{
 			ISpectrum histogram = SpecMath.Histogramm(Of(0, 0, 1, 2, 2, 2), 2);
