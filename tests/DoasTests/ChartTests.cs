@@ -28,6 +28,8 @@ namespace DoasTests
 				Application.DoEvents();
 				ListDictionary charts = UiTests.Field<ListDictionary>(chart, "slCharts");
 				Assert.Equal(2, charts.Count);
+				// the overlay is drawn with its spectrum
+				Assert.Equal(2, UiTests.Field<OrderedDictionary>(charts[first], "dataSets").Count);
 
 				int before = updates;
 				first.Intensity[3] = 42.0;
