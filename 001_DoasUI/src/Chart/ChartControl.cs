@@ -243,9 +243,10 @@ namespace DoasUI.Chart
 				foreach (object[] set in dataSets.Values)
 				{
 					IMonitoredArrayDouble data = (IMonitoredArrayDouble)set[0];
+					double fScale = Scale(data);
 					for (int i = iLow; i <= iHigh && i < data.Count; i++)
 					{
-						double f = DrawNormalized ? Normalized(data, i) : data[i];
+						double f = data[i] * fScale;
 						fMin = Math.Min(fMin, f);
 						fMax = Math.Max(fMax, f);
 					}
@@ -273,12 +274,13 @@ namespace DoasUI.Chart
 				foreach (object[] set in dataSets.Values)
 				{
 					IMonitoredArrayDouble data = (IMonitoredArrayDouble)set[0];
+					double fScale = Scale(data);
 					using (Pen pen = new Pen(colors[k++ % colors.Length]))
 					{
 						PointF? last = null;
 						for (int i = iLow; i <= iHigh && i < data.Count; i++)
 						{
-							double f = DrawNormalized ? Normalized(data, i) : data[i];
+							double f = data[i] * fScale;
 							PointF p = new PointF(X(rPlot, i, iLow, iHigh), (float)(rPlot.Bottom - (f - fMin) / (fMax - fMin) * rPlot.Height));
 							if ((ChartStyle)set[1] == ChartStyle.Points)
 								g.DrawRectangle(pen, p.X - 1, p.Y - 1, 2, 2);
@@ -324,13 +326,15 @@ namespace DoasUI.Chart
 			return iChannel.ToString();
 		}
 
-		// the data scaled to its maximum, so overlays of different size share one axis
-		private static double Normalized(IMonitoredArrayDouble data, int i)
+		// the factor of a data set: normalized, each set is scaled to its maximum, so overlays of
+		// different size share one axis
+		private double Scale(IMonitoredArrayDouble data)
 		{
 			double fMax = 0;
-			for (int k = 0; k < data.Count; k++)
-				fMax = Math.Max(fMax, Math.Abs(data[k]));
-			return fMax > 0 ? data[i] / fMax : data[i];
+			if (DrawNormalized)
+				for (int k = 0; k < data.Count; k++)
+					fMax = Math.Max(fMax, Math.Abs(data[k]));
+			return fMax > 0 ? 1.0 / fMax : 1.0;
 		}
 
 		protected override void OnMouseDown(MouseEventArgs e)

@@ -25,7 +25,7 @@ namespace DoasCore.Math.Fit
 				return mYData.Size > 0 ? mYData[0] : 0.0;
 			if (i >= mXData.Size - 1)
 				return mYData[mYData.Size - 1];
-			return mYData[i] + GetSlope(fXValue) * (fXValue - mXData[i]);
+			return mYData[i] + (mYData[i + 1] - mYData[i]) / (mXData[i + 1] - mXData[i]) * (fXValue - mXData[i]);
 		}
 
 		public override double GetSlope(double fXValue)
