@@ -45,15 +45,16 @@ namespace DoasTests
 		}
 
 		[Fact]
-		public void J16_XmlWritesTheSpectrumAsSoap()
+		public void J16_XmlKeepsTheSpectrumAndItsDates()
 		{
-			// Mono's SoapFormatter cannot read a boxed DateTime back (README), so only writing is checked here.
+			Spectrum sample = Sample();
 			string file = Path.Combine(Scratch("io"), "s.xml");
-			new SpectrumFile().SaveAs(Sample(), file);
-			string xml = File.ReadAllText(file);
-			Assert.Contains("SOAP-ENV:Envelope", xml);
-			Assert.Contains("DoasCore.Spectra/DoasCore", xml);
-			Assert.Contains(">1150<", xml);
+			new SpectrumFile().SaveAs(sample, file);
+			Assert.Contains("SOAP-ENV:Envelope", File.ReadAllText(file));
+			ISpectrum spec = new SpectrumFile().Open(file);
+			Assert.Equal(1150.0, spec.Intensity[15], 3);
+			Assert.Equal("sample", spec.Name);
+			Assert.Equal(sample.StartDateAndTime, spec.StartDateAndTime);
 		}
 
 		[Fact]

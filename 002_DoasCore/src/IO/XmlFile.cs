@@ -14,6 +14,26 @@ namespace DoasCore.IO
 		public XmlFile()
 		{
 			soapFormatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+			SurrogateSelector selector = new SurrogateSelector();
+			selector.AddSurrogate(typeof(System.DateTime), new StreamingContext(StreamingContextStates.All), new ParsedValueSurrogate());
+			soapFormatter.SurrogateSelector = selector;
+		}
+
+		/// <summary>
+		/// Mono's SoapFormatter reads an xsd:dateTime as a whole DateTime, then completes it again as
+		/// ISerializable with no SerializationInfo; the value read is kept as it is.
+		/// </summary>
+		private class ParsedValueSurrogate : ISerializationSurrogate
+		{
+			public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+			{
+				((ISerializable)obj).GetObjectData(info, context);
+			}
+
+			public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+			{
+				return obj;
+			}
 		}
 
 		public void Serialize(Stream serializationStream, object graph)
