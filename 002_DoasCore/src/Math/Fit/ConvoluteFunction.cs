@@ -76,6 +76,19 @@ namespace DoasCore.Math.Fit
 		/// </summary>
 		public override double GetValue(double fXValue)
 		{
+			return Convolve(fXValue, pfFunc.GetValue);
+		}
+
+		/// <summary>
+		/// Point slope, summed over the kernel grid the same way as GetValue.
+		/// </summary>
+		public override double GetSlope(double fXValue)
+		{
+			return Convolve(fXValue, pfFunc.GetSlope);
+		}
+
+		private double Convolve(double fXValue, Func<double, double> function)
+		{
 			Vector vXKernel = Kernel.GetXData();
 			Vector vKernel  = new Vector();
 			double	fKernelPos = fXValue;
@@ -91,29 +104,7 @@ namespace DoasCore.Math.Fit
 
 			for (int i=0; i<vXKernel.Size; i++)
 			{
-				fResult += vKernel[i] * pfFunc.GetValue(fKernelPos - vXKernel[i]);
-			}
-			return fResult;
-		}
-
-		/// <summary>
-		/// Point slope, summed over the kernel grid the same way as GetValue.
-		/// </summary>
-		public override double GetSlope(double fXValue)
-		{
-			Vector vXKernel = Kernel.GetXData();
-			Vector vKernel  = new Vector();
-
-			Kernel.ConvolutionPosition = fXValue;
-
-			vKernel.Size = vXKernel.Size;
-			pfKernel.GetValues(vXKernel, vKernel);
-
-			double fResult=0;
-
-			for (int i=0; i<vXKernel.Size; i++)
-			{
-				fResult += vKernel[i] * pfFunc.GetSlope(fXValue - vXKernel[i]);
+				fResult += vKernel[i] * function(fKernelPos - vXKernel[i]);
 			}
 			return fResult;
 		}
