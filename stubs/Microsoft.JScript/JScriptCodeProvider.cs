@@ -63,7 +63,7 @@ namespace Microsoft.JScript
 				}
 				catch (Acornima.ParseErrorException ex)
 				{
-					CompilerError error = new CompilerError(names[i], ex.LineNumber, ex.Column, "JS1002", ex.Description);
+					CompilerError error = new CompilerError(names[i], ex.LineNumber, ex.Column + 1, "JS1002", ex.Description);
 					results.Errors.Add(error);
 				}
 			}

@@ -161,6 +161,8 @@ namespace DoasTests
 			second.SetCoefficientLink(DoasFitReferenceInfo.Coefficients.Coefficient, "ref1");
 			Assert.True(fit.DoFit(Measurement(0.4, 0.4, 0.0)), fit.ErrorText);
 			Assert.Equal(first.FitCoefficient, second.FitCoefficient, 6);
+			// the common coefficient fits ref1 + ref2 together
+			Assert.Equal(0.4, first.FitCoefficient, 4);
 		}
 
 		[Fact]

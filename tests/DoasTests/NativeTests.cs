@@ -44,7 +44,7 @@ namespace DoasTests
 				"VERSION test 1.0\nSATELLITE 795 6371\nPMD 3 2\n" +
 				"BAND 2 2A 4\nWAVELENGTH 2 300 301 302 303\nFRAUNHOFER 2 9 8 7 6\nFRAUNHOFERERROR 2 0.9 0.8 0.7 0.6\n" +
 				"PIXEL 18262 43200000 30 1 2 3 4 5 6 7 8 9 10\nSPECTRUM 2 10 11 12 13\nERROR 2 1 1 1 1\n" +
-				"PIXEL 18262 43201500 31 1 2 3 4 5 6 7 8 9 10\nSPECTRUM 2 20 21 22 23\nERROR 2 2 2 2 2\n" +
+				"PIXEL 27200 43201500 31 1 2 3 4 5 6 7 8 9 10\nSPECTRUM 2 20 21 22 23\nERROR 2 2 2 2 2\n" +
 				"PIXEL 18262 43203000 32 1 2 3 4 5 6 7 8 9 10\nSPECTRUM 2 30 31 32 33\nERROR 2 3 3 3 3\n");
 			return file;
 		}
@@ -66,6 +66,14 @@ namespace DoasTests
 				Assert.Equal(303.0, spectra.Wavelength[3]);
 				Assert.Equal(33.0, ((DoasCore.Utils.IMonitoredArrayDouble)spectra.Rows[1])[3]);
 				Assert.Equal(new DateTime(2000, 1, 1, 12, 0, 0), spectra.StartDateAndTime);
+
+				// from pixel 1, with the window's progress panel following the bar
+				GOMELevel1File.DefaultStartPixel = 1;
+				GOMELevel1File.DefaultPixelStep = 1;
+				using (new DoasUI.Tools.ProgressBar())
+					spectra = new SpectrumFile().Open(file);
+				Assert.Equal(2, spectra.NumRows);
+				Assert.Equal(new DateTime(2024, 6, 21, 12, 0, 1, 500), spectra.StartDateAndTime);
 
 				GOMELevel1File.DefaultDataType = GOMELevel1File.SpectrumDataType.SpectrumError;
 				Assert.Equal(3.0, ((DoasCore.Utils.IMonitoredArrayDouble)new SpectrumFile().Open(file).Rows[1])[0]);

@@ -72,7 +72,7 @@ namespace DoasTests
 			Assert.Contains("mini 42", Output);
 
 			string syntax = ScriptFile(dir, "syntax.js", "var ok = 1;\nvar = ;\n");
-			Assert.StartsWith("2:", Run(syntax));
+			Assert.StartsWith("2:5 ", Run(syntax));
 
 			string runtime = ScriptFile(dir, "runtime.js", "var x = 1;\n\n  undefinedFunction();\n");
 			string error = Run(runtime);

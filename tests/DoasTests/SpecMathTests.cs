@@ -118,6 +118,13 @@ namespace DoasTests
 			Assert.Equal(1, peak.MathLow);
 			Assert.Equal(5, peak.MathHigh);
 
+			// a dip whose ends fall away
+			ISpectrum dip = Of(5, 6, 7, 6, 3, 1, 3, 6, 8, 7, 6, 5);
+			Assert.True(SpecMath.FindStringestAbsorption(dip));
+			Assert.Equal(2, dip.OpticalDensityLeft);
+			Assert.Equal(5, dip.OpticalDensityCenter);
+			Assert.Equal(8, dip.OpticalDensityRight);
+
 			// 16 channels down to 8: rows of 16 and 8 values
 			ISpectrum pyramid = SpecMath.GaussPyramid(Of(new double[16]), 8);
 			Assert.Equal(2, pyramid.NumRows);

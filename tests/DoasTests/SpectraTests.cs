@@ -89,6 +89,13 @@ namespace DoasTests
 			Assert.True(spec.IsWavelengthValid);
 			Assert.Equal(301.0, spec.Wavelength[2], 10);
 
+			// a new centre keeps the polynomial's dispersion
+			Spectrum wide = Ramp(100);
+			wide.CalibPolynomial = new MonitoredArrayDouble(new double[] { 300.0, 0.25 });
+			wide.CenterWavelength = 400.0;
+			Assert.Equal(0.25, wide.CalibPolynomial[1], 10);
+			Assert.Equal(400.0, wide.Wavelength[50], 10);
+
 			MonitoredArrayDouble previous = Spectrum.DefaultCalibPolynomial;
 			Spectrum.DefaultCalibPolynomial = new MonitoredArrayDouble(new double[] { 400.0, 0.25 });
 			try { Assert.Equal(400.25, new Spectrum(true).Wavelength[1], 10); }
@@ -116,6 +123,24 @@ namespace DoasTests
 			Assert.True(copy.Crop(2, 5));
 			Assert.Equal(4, copy.NChannel);
 			Assert.Equal(2.0, copy.Intensity[0]);
+
+			// a dropped clone leaves the original it shares its data with in the workspace
+			Specbar.CloseAllSpectra();
+			ISpectrum original = Specbar.NewSpectrum("original");
+			original.NChannel = 4;
+			original.Intensity[2] = 7.0;
+			DropAClone(original);
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.Same(original, Specbar.GetSpectrum("original"));
+			Assert.Equal(7.0, original.Intensity[2]);
+			Specbar.CloseAllSpectra();
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static void DropAClone(ISpectrum spec)
+		{
+			Assert.Equal(7.0, spec.Clone().Intensity[2]);
 		}
 
 		[Fact]

@@ -173,7 +173,7 @@ namespace DoasTests
 
 			WizardControl wizard;
 			// wavelength = 300 + 0.1 channel + 0.001 channel^2
-			CalibrationAssistant assistant = Wizard(out wizard, 0, 300.00, 10, 301.10, 20, 302.40, 30, 303.90);
+			CalibrationAssistant assistant = Wizard(out wizard, 10, 301.10, 20, 302.40, 30, 303.90, 40, 305.60);
 			UiTests.Field<NumericUpDown>(assistant, "numericUpDownPolyOrder").Value = 2;
 			try
 			{
@@ -184,7 +184,10 @@ namespace DoasTests
 				Assert.Equal(300.0, polynomial.GetCoefficient(0), 6);
 				Assert.Equal(0.1, polynomial.GetCoefficient(1), 8);
 				Assert.Equal(0.001, polynomial.GetCoefficient(2), 10);
-				Assert.NotNull(Specbar.GetSpectrum("Calibration Result"));
+				// the error chart holds known minus calibrated wavelength at the data points
+				ISpectrum error = (ISpectrum)Specbar.GetSpectrum("Calibration Result").MultiCharts[0];
+				for (int ch = 10; ch <= 40; ch += 10)
+					Assert.Equal(0.0, error.Intensity[ch], 6);
 
 				wizard.SelectedIndex = 4;
 				UiTests.Field<CheckBox>(assistant, "checkBoxCurrentSpec").Checked = true;

@@ -610,7 +610,7 @@ namespace DoasUI.Tools
 							// Error is the known wavelength minus the calibrated wavelength at the
 							// channel nearest the data point. The cursor only advances on a match,
 							// so the points must be ascending.
-							specError.Intensity[i] = ldata[pix_cnt] - specTmp.Wavelength[i];
+							specError.Intensity[i] = ldata[pix_cnt] - specTmp.Intensity[i];
 							pix_cnt++;
 						}
 						else

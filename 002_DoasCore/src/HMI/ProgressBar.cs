@@ -47,7 +47,7 @@ namespace DoasCore.HMI
 		public int Minimum
 		{
 			get { return iMinimum; }
-			set { iMinimum = value; Changed(); }
+			set { iMinimum = value; iCurrentValue = System.Math.Max(iMinimum, iCurrentValue); Changed(); }
 		}
 
 		public int Maximum

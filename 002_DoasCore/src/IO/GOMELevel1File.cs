@@ -495,12 +495,10 @@ namespace DoasCore.IO
 					long lngDate = (long)LV1GetUTCDate( handle );
 					long lngTime = (long)LV1GetUTCTime( handle );
 
-					// The date counts days and the time counts milliseconds; a tick is 100 ns, so
-					// 1 day = 864,000,000,000 ticks and 1 ms = 10,000 ticks. For example, date 2
-					// and time 1500 give 2 days and 1.5 s after year 1. AddYears(1949) then moves
-					// this to the same offset from the start of year 1950.
-					DateTime dt = new DateTime( lngDate * 24 * 60 * 60 * 1000 * 1000 * 10 + lngTime * 1000 * 10 );
-					dt = dt.AddYears( 1949 );
+					// The date counts days and the time counts milliseconds from 1950-01-01; a tick
+					// is 100 ns, so 1 day = 864,000,000,000 ticks and 1 ms = 10,000 ticks. For
+					// example, date 2 and time 1500 give 1950-01-03 00:00:01.5.
+					DateTime dt = new DateTime( 1950, 1, 1 ).AddTicks( lngDate * 24 * 60 * 60 * 1000 * 1000 * 10 + lngTime * 1000 * 10 );
 
 					return dt;
 				}

@@ -1700,9 +1700,10 @@ namespace DoasCore.Spectra
     /// <returns>The cloned object.</returns>
     public ISpectrum Clone ()
     {
-      // MemberwiseClone is shallow: the clone shares the data arrays, property list and fit ranges
-      // with this spectrum.
+      // MemberwiseClone is shallow: the clone shares the data arrays, property list, fit ranges
+      // and event handlers with this spectrum, so its finalizer must not tear them down.
       ISpectrum _clone = (ISpectrum) MemberwiseClone ();
+      GC.SuppressFinalize ( _clone );
 
       return _clone;
     }
@@ -3236,16 +3237,17 @@ namespace DoasCore.Spectra
         Properties[ "CenterWavelength" ] = value;
         // Without a dispersion only the stored property changes. The calibration polynomial is
         // kept.
-        if ( WavelengthLinearDispersion != 0.0 )
+        double dDispersion = WavelengthLinearDispersion;
+        if ( dDispersion != 0.0 )
         {
           // The offset term makes the polynomial hit the given center wavelength at the middle
           // channel. Example: 1024 channels, center 400.0, dispersion 0.1 give 400.0 - 512 * 0.1 =
           // 348.8. Channel 512 then maps to 348.8 + 512 * 0.1 = 400.0.
-          double dCalib = value - Math.Round ( NChannel / 2.0, 0 ) * WavelengthLinearDispersion;
+          double dCalib = value - Math.Round ( NChannel / 2.0, 0 ) * dDispersion;
           SuspendEvents ();
           CalibPolynomial.Clear ();
           CalibPolynomial.Add ( dCalib );
-          CalibPolynomial.Add ( WavelengthLinearDispersion );
+          CalibPolynomial.Add ( dDispersion );
           ResumeEvents ();
         }
       }

@@ -191,9 +191,8 @@ namespace DoasCore.Math.Fit
 				{
 					bReset = false;
 					
-					// Climbs while the next point is higher; the index check comes after the
-					// increment, so the read of iLeftMax+1 can reach iEnd.
-					while(this[iLeftMax+1]>I0)
+					// Climbs while the next point inside the window is higher.
+					while(iLeftMax+1<iEnd && this[iLeftMax+1]>I0)
 					{
 						iLeftMax ++;
 						if(iLeftMax>=iEnd)
@@ -225,7 +224,7 @@ namespace DoasCore.Math.Fit
 					bReset = false;
 
 					// Same scheme as the left side, descending to the bottom of the dip.
-					while(this[iMiddleMin+1]<I0)
+					while(iMiddleMin+1<iEnd && this[iMiddleMin+1]<I0)
 					{
 						iMiddleMin ++;			
 						if(iMiddleMin>=iEnd)
@@ -254,7 +253,7 @@ namespace DoasCore.Math.Fit
 				{
 					bReset = false;
 
-					while(this[iRightMax+1]>I0)
+					while(iRightMax+1<iEnd && this[iRightMax+1]>I0)
 					{
 						iRightMax ++;			
 						if(iRightMax>=iEnd)

@@ -301,6 +301,23 @@ namespace DoasCore.Math.Fit
                 {
                     Operand.GetValues(vXValues, vTemp);
                     vB.Add(vTemp);
+                    // A parameter linked to a free parameter of another operand is already in
+                    // that parameter's column of the A matrix (see GetLinearBasisFunctions).
+                    ParameterVector Parameters = Operand.LinearParameterVector;
+                    for (int i = 0; i < OperandsCount; i++)
+                    {
+                        ParameterVector srcParameters = this[i].LinearParameterVector;
+                        for (int k = 0; i != j && k < srcParameters.FullParameterSize; k++)
+                        {
+                            int iParamID_Target = srcParameters.IsParamFixed(k) ? -1 : srcParameters.GetLinkTargetParamID(k, Parameters);
+                            while (iParamID_Target >= 0)
+                            {
+                                Operand.GetLinearBasisFunctions(vXValues, vTemp, iParamID_Target, false);
+                                vB.Sub(vTemp, Parameters.FullParameter[iParamID_Target]);
+                                iParamID_Target = srcParameters.GetLinkTargetParamID(k, Parameters, iParamID_Target);
+                            }
+                        }
+                    }
                 }
             }
             return vB;
