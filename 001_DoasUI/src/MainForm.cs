@@ -140,6 +140,16 @@ namespace DoasUI
 		}
 
 		/// <summary>
+		/// The hidden progress panel's window is made here, on the main window's thread, so that
+		/// progress from a script or worker thread is marshalled to it.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			IntPtr progressWindow = progressBar.Handle;
+			base.OnLoad(e);
+		}
+
+		/// <summary>
 		/// The panels save their settings when they are disposed.
 		/// </summary>
 		protected override void OnClosed(EventArgs e)
@@ -161,7 +171,15 @@ namespace DoasUI
 		public static void Main()
 		{
 			Application.EnableVisualStyles();
+			// errors nothing catches on the window's thread (e.g. the licence error of a new script)
+			// are shown, and the program stays open
+			Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(OnThreadException);
 			Application.Run(new MainForm());
+		}
+
+		private static void OnThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+		{
+			new DoasCore.Utils.ExceptionHandling.ExceptionInfoForm(new DoasCore.Utils.ExceptionHandling.ExceptionInfo(e.Exception.GetBaseException())).ShowDialog();
 		}
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
@@ -65,6 +67,50 @@ namespace DoasTests
 			MainForm again = new MainForm();
 			try { Assert.Equal(changed, Field<CheckBox>(Find<ScriptControl>(again), "checkBoxFullError").Checked); }
 			finally { again.Close(); }
+		}
+
+		[Fact]
+		public void J30_DialogsOfAScriptAreShownOnTheMainWindowsThread()
+		{
+			MainForm form = new MainForm();
+			form.Show();
+			ScriptControl scripts = Find<ScriptControl>(form);
+			RedirectConsole console = Find<RedirectConsole>(form);
+			Field<CheckBox>(scripts, "checkBoxShowError").Checked = true;
+			List<string> shown = new List<string>();
+			System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+			answer.Interval = 100;
+			answer.Tick += (s, e) =>
+			{
+				foreach (Form open in new List<Form>(Application.OpenForms.Cast<Form>()))
+					if (open is InputBox || open is ExceptionInfoForm)
+					{
+						shown.Add(open.GetType().Name + (open.InvokeRequired ? " on another thread" : " on the main thread"));
+						open.DialogResult = DialogResult.OK;
+					}
+			};
+			answer.Start();
+			try
+			{
+				Assert.True(scripts.StartScript("miniscript:var ui = new DoasCore.HMI.OldUI(); ui.Status = ui.ShowInputBox('Name?', 'typed'); undefinedFunction();"));
+				DateTime deadline = DateTime.Now.AddSeconds(20);
+				while ((shown.Count < 2 || scripts.IsScriptRunning) && DateTime.Now < deadline)
+				{
+					Application.DoEvents();
+					Thread.Sleep(20);
+				}
+				Application.DoEvents();
+				Assert.Equal(new string[] { "InputBox on the main thread", "ExceptionInfoForm on the main thread" }, shown.ToArray());
+				Assert.Equal("typed", Find<DoasUI.Info.LogoDisplay>(form).Status);
+			}
+			finally
+			{
+				answer.Dispose();
+				form.Close();
+				// the closed window's console (which now had a window) no longer takes the output
+				UserInterfaceWriter.WriteEvent -= (HMIMessageHandler)Delegate.CreateDelegate(typeof(HMIMessageHandler), console, "OnWrite");
+				UserInterfaceWriter.AlertEvent -= (HMIMessageHandler)Delegate.CreateDelegate(typeof(HMIMessageHandler), console, "OnAlert");
+			}
 		}
 
 		[Fact]

@@ -30,9 +30,12 @@ namespace DoasUI.Docking {
 		}
 
 		private void OnAlert(object objSender, string szMessage) {
+			// The message box is made and shown on the UI thread; the raising thread waits for it.
+			if (InvokeRequired) {
+				Invoke(new HMIMessageHandler(OnAlert), new object[] { objSender, szMessage });
+				return;
+			}
 			OnWrite(objSender, szMessage+Environment.NewLine);
-			// The message box is modal, so the raising thread waits here after the text has been
-			// queued.
 			MessageBox.Show(szMessage, "Alert", MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
 

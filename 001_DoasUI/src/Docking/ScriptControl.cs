@@ -366,10 +366,14 @@ namespace DoasUI.Docking
 					// Script-Errors sind jetzt in dsScript.ScriptError
 					if (checkBoxShowError.Checked)
 					{
-						ExceptionInfo info = new ExceptionInfo(ex);
-						ExceptionInfoForm ifc = new ExceptionInfoForm(info);
-						ifc.TitleText = "The script caused an error! Click on \"Details\" to get further informations about this error. You may have a look at the Console panel, too.";
-						ifc.ShowDialog();
+						// The dialog is made and shown on the UI thread; this thread waits for it.
+						Invoke(new MethodInvoker(delegate
+						{
+							ExceptionInfo info = new ExceptionInfo(ex);
+							ExceptionInfoForm ifc = new ExceptionInfoForm(info);
+							ifc.TitleText = "The script caused an error! Click on \"Details\" to get further informations about this error. You may have a look at the Console panel, too.";
+							ifc.ShowDialog();
+						}));
 					}
 					else
 					{

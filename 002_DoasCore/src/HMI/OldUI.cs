@@ -24,6 +24,15 @@ namespace DoasCore.HMI
 		}
 
 		/// <summary>
+		/// The main window. Dialogs are made and shown on its thread; a script thread waits there
+		/// for the answer.
+		/// </summary>
+		private static Form MainWindow
+		{
+			get { return System.Windows.Forms.Application.OpenForms.Count > 0 ? System.Windows.Forms.Application.OpenForms[0] : null; }
+		}
+
+		/// <summary>
 		/// Display an alert message, e.g. in a MessageBox
 		/// </summary>
 		public void alert(string szText)
@@ -69,6 +78,9 @@ namespace DoasCore.HMI
 		/// </summary>
 		public int MessageBox( string szText, string szCaption, int iMode )
 		{
+			Form main = MainWindow;
+			if ( main != null && main.InvokeRequired )
+				return (int)main.Invoke( new Func<string, string, int, int>( MessageBox ), szText, szCaption, iMode );
 			// The iMode argument is ignored: only an OK button is ever shown, and the DialogResult
 			// is returned as an int.
 			return (int)System.Windows.Forms.MessageBox.Show( szText, szCaption, MessageBoxButtons.OK );
@@ -87,6 +99,9 @@ namespace DoasCore.HMI
 		/// </summary>
 		public bool MessageBoxYesNo( string szText, string szCaption )
 		{
+			Form main = MainWindow;
+			if ( main != null && main.InvokeRequired )
+				return (bool)main.Invoke( new Func<string, string, bool>( MessageBoxYesNo ), szText, szCaption );
 			DialogResult dr = System.Windows.Forms.MessageBox.Show(  
 				szText, 
                 szCaption, 
@@ -136,6 +151,9 @@ namespace DoasCore.HMI
 		/// <returns>User input (string)</returns>
 		public string ShowInputBox(string szMessage, string szDefault)
 		{
+			Form main = MainWindow;
+			if ( main != null && main.InvokeRequired )
+				return (string)main.Invoke( new Func<string, string, string>( ShowInputBox ), szMessage, szDefault );
 			InputBox ib = new DoasCore.Utils.InputBox();
 			ib.TitleText = szMessage;
 			ib.Item		= szDefault;
@@ -156,6 +174,9 @@ namespace DoasCore.HMI
 		/// <returns>User input (double)</returns>
 		public double ShowInputBoxDouble(string szMessage, double fDefault)
 		{
+			Form main = MainWindow;
+			if ( main != null && main.InvokeRequired )
+				return (double)main.Invoke( new Func<string, double, double>( ShowInputBoxDouble ), szMessage, fDefault );
 			InputBox ib = new DoasCore.Utils.InputBox();
 			ib.TitleText	= szMessage;
 			ib.Item		= fDefault.ToString();
