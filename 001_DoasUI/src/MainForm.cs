@@ -22,7 +22,9 @@ namespace DoasUI
 		private FitSequence fitSequence;
 		private Tools.ProgressBar progressBar;
 		private Info.LogoDisplay logoDisplay;
-		private SpectrumChart spectrumChart;
+		// one page per workspace spectrum, with its own SpectrumChart of it and its multi-charts
+		private TabControl tabSpectra = new TabControl();
+		private bool bChangingPages;
 		private PropertyGrid gridSpectrum = new PropertyGrid();
 		private PropertyGrid gridStatistics = new PropertyGrid();
 		private PropertyGrid gridFitResults = new PropertyGrid();
@@ -35,9 +37,9 @@ namespace DoasUI
 			MenuItem menuCalibration = new MenuItem("&Calibration Assistant...", new EventHandler(OnCalibrationAssistant));
 			Menu = new MainMenu(new MenuItem[] { new MenuItem("&Tools", new MenuItem[] { menuCalibration }) });
 
-			spectrumChart = new SpectrumChart();
-			spectrumChart.Dock = DockStyle.Fill;
-			Controls.Add(spectrumChart);
+			tabSpectra.Dock = DockStyle.Fill;
+			tabSpectra.SelectedIndexChanged += new EventHandler(OnPageSelected);
+			Controls.Add(tabSpectra);
 			logoDisplay = new Info.LogoDisplay();
 
 			progressBar = new Tools.ProgressBar();
@@ -68,9 +70,8 @@ namespace DoasUI
 			Specbar.Spectra.SpectraAddedEvent += new SpectraEventHandler(OnSpectrumAdded);
 			Specbar.Spectra.SpectraRemovedEvent += new SpectraEventHandler(OnSpectrumRemoved);
 			Specbar.Spectra.SpectraPrimaryChangedEvent += new SpectraEventHandler(OnPrimaryChanged);
-			spectrumChart.SelectedSpectrumChangedEvent += new SpectrumChart.SpectrumChartChanged(OnSelectedSpectrumChanged);
 			foreach (ISpectrum spec in Specbar.Spectra.Values)
-				spectrumChart.AddSpectrumChart(spec);
+				OnSpectrumAdded(Specbar.Spectra, spec.ObjectKey, spec);
 		}
 
 		// the selected spectrum, its statistics and fit results, and its prioritized properties
@@ -92,17 +93,64 @@ namespace DoasUI
 
 		private void OnSpectrumAdded(ISpectraCollection scSender, string szKey, ISpectrum specData)
 		{
-			spectrumChart.AddSpectrumChart(specData);
+			if (InvokeRequired)
+			{
+				BeginInvoke(new SpectraEventHandler(OnSpectrumAdded), new object[] { scSender, szKey, specData });
+				return;
+			}
+			SpectrumChart chart = new SpectrumChart();
+			chart.Dock = DockStyle.Fill;
+			chart.AddSpectrumChart(specData, true);
+			chart.SelectedSpectrumChangedEvent += new SpectrumChart.SpectrumChartChanged(OnSelectedSpectrumChanged);
+			TabPage page = new TabPage(szKey);
+			page.Tag = specData;
+			page.Controls.Add(chart);
+			bChangingPages = true;
+			tabSpectra.TabPages.Add(page);
+			bChangingPages = false;
 		}
 
 		private void OnSpectrumRemoved(ISpectraCollection scSender, string szKey, ISpectrum specData)
 		{
-			spectrumChart.RemoveSpectrumChart(specData);
+			if (InvokeRequired)
+			{
+				BeginInvoke(new SpectraEventHandler(OnSpectrumRemoved), new object[] { scSender, szKey, specData });
+				return;
+			}
+			foreach (TabPage page in tabSpectra.TabPages)
+				if (page.Tag == specData)
+				{
+					((SpectrumChart)page.Controls[0]).RemoveAllSpectrumCharts();
+					bChangingPages = true;
+					tabSpectra.TabPages.Remove(page);
+					bChangingPages = false;
+					page.Dispose();
+					break;
+				}
 		}
 
 		private void OnPrimaryChanged(ISpectraCollection scSender, string szKey, ISpectrum specData)
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new SpectraEventHandler(OnPrimaryChanged), new object[] { scSender, szKey, specData });
+				return;
+			}
+			foreach (TabPage page in tabSpectra.TabPages)
+				if (page.Tag == specData)
+				{
+					bChangingPages = true;
+					tabSpectra.SelectedTab = page;
+					bChangingPages = false;
+				}
 			ShowProperties(specData);
+		}
+
+		// only a page the user chooses makes its spectrum current
+		private void OnPageSelected(object sender, EventArgs e)
+		{
+			if (!bChangingPages && tabSpectra.SelectedTab != null)
+				Specbar.CurrentSpectrum = (ISpectrum)tabSpectra.SelectedTab.Tag;
 		}
 
 		private void OnSelectedSpectrumChanged(ISpectrum specData)
@@ -159,7 +207,7 @@ namespace DoasUI
 			Specbar.Spectra.SpectraRemovedEvent -= new SpectraEventHandler(OnSpectrumRemoved);
 			Specbar.Spectra.SpectraPrimaryChangedEvent -= new SpectraEventHandler(OnPrimaryChanged);
 			console.RestoreSystemConsole();
-			foreach (Control panel in new Control[] { scriptControl, quickScripts, spectrographControl, adcControl, fitSequence, progressBar, console, spectrumChart })
+			foreach (Control panel in new Control[] { scriptControl, quickScripts, spectrographControl, adcControl, fitSequence, progressBar, console, tabSpectra })
 				panel.Dispose();
 			base.OnClosed(e);
 		}

@@ -19,17 +19,33 @@ namespace DoasTests
 			try
 			{
 				form.Show();
-				SpectrumChart chart = UiTests.Find<SpectrumChart>(form);
-				int updates = 0;
-				chart.SpectrumChartUpdatedEvent += s => updates++;
+				TabControl pages = UiTests.Field<TabControl>(form, "tabSpectra");
 				ISpectrum first = Specbar.NewSpectrum("first");
 				ISpectrum second = Specbar.NewSpectrum("second");
 				first.AddOverlay(second);
 				Application.DoEvents();
+				Assert.Equal(2, pages.TabPages.Count);
+				Assert.Equal("second", pages.TabPages[1].Text);
+				SpectrumChart chart = (SpectrumChart)pages.TabPages[0].Controls[0];
+				int updates = 0;
+				chart.SpectrumChartUpdatedEvent += s => updates++;
 				ListDictionary charts = UiTests.Field<ListDictionary>(chart, "slCharts");
-				Assert.Equal(2, charts.Count);
 				// the overlay is drawn with its spectrum
 				Assert.Equal(2, UiTests.Field<OrderedDictionary>(charts[first], "dataSets").Count);
+
+				// each spectrum's page shows its multi-charts, and a change on one keeps the others
+				ListDictionary secondCharts = UiTests.Field<ListDictionary>(pages.TabPages[1].Controls[0], "slCharts");
+				second.AddMultiChart(new Spectrum());
+				first.AddMultiChart(new Spectrum());
+				Application.DoEvents();
+				Assert.Equal(2, secondCharts.Count);
+				Assert.Equal(2, charts.Count);
+
+				// the current spectrum's page comes to the front, and a chosen page makes its spectrum current
+				Specbar.CurrentSpectrum = second;
+				Assert.Same(pages.TabPages[1], pages.SelectedTab);
+				pages.SelectedIndex = 0;
+				Assert.Same(first, Specbar.CurrentSpectrum);
 
 				int before = updates;
 				first.Intensity[3] = 42.0;
@@ -48,7 +64,7 @@ namespace DoasTests
 				Assert.Equal(new Size(64, 48), thumbnail.Size);
 
 				Specbar.Spectra.Remove("second");
-				Assert.Equal(1, charts.Count);
+				Assert.Equal(1, pages.TabPages.Count);
 			}
 			finally
 			{
