@@ -117,16 +117,14 @@ namespace DoasUI
 				BeginInvoke(new SpectraEventHandler(OnSpectrumRemoved), new object[] { scSender, szKey, specData });
 				return;
 			}
-			foreach (TabPage page in tabSpectra.TabPages)
-				if (page.Tag == specData)
-				{
-					((SpectrumChart)page.Controls[0]).RemoveAllSpectrumCharts();
-					bChangingPages = true;
-					tabSpectra.TabPages.Remove(page);
-					bChangingPages = false;
-					page.Dispose();
-					break;
-				}
+			TabPage page = PageOf(specData);
+			if (page == null)
+				return;
+			((SpectrumChart)page.Controls[0]).RemoveAllSpectrumCharts();
+			bChangingPages = true;
+			tabSpectra.TabPages.Remove(page);
+			bChangingPages = false;
+			page.Dispose();
 		}
 
 		private void OnPrimaryChanged(ISpectraCollection scSender, string szKey, ISpectrum specData)
@@ -136,14 +134,22 @@ namespace DoasUI
 				BeginInvoke(new SpectraEventHandler(OnPrimaryChanged), new object[] { scSender, szKey, specData });
 				return;
 			}
+			TabPage page = PageOf(specData);
+			if (page != null)
+			{
+				bChangingPages = true;
+				tabSpectra.SelectedTab = page;
+				bChangingPages = false;
+			}
+			ShowProperties(specData);
+		}
+
+		private TabPage PageOf(ISpectrum specData)
+		{
 			foreach (TabPage page in tabSpectra.TabPages)
 				if (page.Tag == specData)
-				{
-					bChangingPages = true;
-					tabSpectra.SelectedTab = page;
-					bChangingPages = false;
-				}
-			ShowProperties(specData);
+					return page;
+			return null;
 		}
 
 		// only a page the user chooses makes its spectrum current
