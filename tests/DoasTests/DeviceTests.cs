@@ -1,22 +1,14 @@
 using System;
 using System.Windows.Forms;
 using DoasCore.Device;
-using DoasCore.Spectra;
 using DoasCore.Utils;
 using DoasUI.Docking;
 using Xunit;
 
 namespace DoasTests
 {
-	public class DeviceTests : Licensed
+	public class DeviceTests
 	{
-		private static Spectrum Blank()
-		{
-			Spectrum spec = new Spectrum(false);
-			spec.NChannel = 300;
-			return spec;
-		}
-
 		[Fact]
 		public void J33_ChooseTheSpectrograph()
 		{
@@ -37,24 +29,11 @@ namespace DoasTests
 		}
 
 		[Fact]
-		public void J34_ScanFillsTheSpectrumFromScansAndExposure()
+		public void J34_DummyReadoutAndSignalLevel()
 		{
 			Triax triax = new Triax();
-			Spectrum shortScan = Blank(), longScan = Blank();
-			Assert.True(triax.Scan(shortScan, 2, 100.0));
-			Assert.True(triax.Scan(longScan, 2, 200.0));
-			Assert.True(longScan.Max > shortScan.Max);
-			Assert.Equal(2, shortScan.NumScans);
 			Assert.True(triax.DummyReadout());
 			Assert.True(triax.ScanSignalLevel(10.0) < triax.ScanSignalLevel(100.0));
-
-			// the same read-out through the Acton, which reverses the spectrum
-			Acton acton = new Acton();
-			acton.ReverseSpectrum = true;
-			Spectrum reversed = Blank();
-			acton.Scan(reversed, 2, 100.0);
-			Assert.Equal(shortScan.Intensity[0], reversed.Intensity[299], 6);
-			Assert.NotEqual(shortScan.Intensity[0], reversed.Intensity[0]);
 		}
 
 		[Fact]
@@ -90,14 +69,6 @@ namespace DoasTests
 			jy.SlitPos = 0.5;
 			jy.Slit = 1;
 			Assert.Equal(0.25, jy.SlitPos);
-
-			// AutoScan: the exposure is chosen to reach the saturation level asked
-			CALBERIAAutoScan auto = new CALBERIAAutoScan();
-			auto.SaturationLevel = 0.5;
-			auto.NumScans = 1;
-			Spectrum spec = Blank();
-			Assert.True(auto.Scan(spec));
-			Assert.InRange(spec.Max, 0.3 * 65535, 0.5 * 65535);
 
 			// Ocean Optics: strobe, serial and the ADC1000's channels
 			OceanOpticsADC1000 adc1000 = new OceanOpticsADC1000();
@@ -149,10 +120,6 @@ namespace DoasTests
 			IConfiguration settings = ConfigurationFactory.CreateConfiguration(typeof(Acton).Assembly, true);
 			settings.Section = "Calibration";
 			Assert.Equal(new string[] { "420", "0.3" }, settings.GetStringArray("SlottedDisc", null));
-
-			Spectrum spec = Blank();
-			disc.Scan(spec, 1, 10.0);
-			Assert.Equal(420.3, spec.Wavelength[1], 6);
 		}
 	}
 

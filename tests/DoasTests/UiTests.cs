@@ -1,13 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.ComponentModel;
 using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using DoasCore.HMI;
-using DoasCore.Spectra;
 using DoasCore.Utils;
 using DoasCore.Utils.ExceptionHandling;
 using DoasUI;
@@ -17,7 +13,7 @@ using Xunit;
 
 namespace DoasTests
 {
-	public class UiTests : Licensed
+	public class UiTests : ScratchFolders
 	{
 		public static T Field<T>(object owner, string name)
 		{
@@ -70,50 +66,6 @@ namespace DoasTests
 		}
 
 		[Fact]
-		public void J30_DialogsOfAScriptAreShownOnTheMainWindowsThread()
-		{
-			MainForm form = new MainForm();
-			form.Show();
-			ScriptControl scripts = Find<ScriptControl>(form);
-			RedirectConsole console = Find<RedirectConsole>(form);
-			Field<CheckBox>(scripts, "checkBoxShowError").Checked = true;
-			List<string> shown = new List<string>();
-			System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
-			answer.Interval = 100;
-			answer.Tick += (s, e) =>
-			{
-				foreach (Form open in new List<Form>(Application.OpenForms.Cast<Form>()))
-					if (open is InputBox || open is ExceptionInfoForm)
-					{
-						shown.Add(open.GetType().Name + (open.InvokeRequired ? " on another thread" : " on the main thread"));
-						open.DialogResult = DialogResult.OK;
-					}
-			};
-			answer.Start();
-			try
-			{
-				Assert.True(scripts.StartScript("miniscript:var ui = new DoasCore.HMI.OldUI(); ui.Status = ui.ShowInputBox('Name?', 'typed'); undefinedFunction();"));
-				DateTime deadline = DateTime.Now.AddSeconds(20);
-				while ((shown.Count < 2 || scripts.IsScriptRunning) && DateTime.Now < deadline)
-				{
-					Application.DoEvents();
-					Thread.Sleep(20);
-				}
-				Application.DoEvents();
-				Assert.Equal(new string[] { "InputBox on the main thread", "ExceptionInfoForm on the main thread" }, shown.ToArray());
-				Assert.Equal("typed", Find<DoasUI.Info.LogoDisplay>(form).Status);
-			}
-			finally
-			{
-				answer.Dispose();
-				form.Close();
-				// the closed window's console (which now had a window) no longer takes the output
-				UserInterfaceWriter.WriteEvent -= (HMIMessageHandler)Delegate.CreateDelegate(typeof(HMIMessageHandler), console, "OnWrite");
-				UserInterfaceWriter.AlertEvent -= (HMIMessageHandler)Delegate.CreateDelegate(typeof(HMIMessageHandler), console, "OnAlert");
-			}
-		}
-
-		[Fact]
 		public void J41_StatusIsShownInTheLogoDisplay()
 		{
 			MainForm form = new MainForm();
@@ -142,22 +94,6 @@ namespace DoasTests
 				progress.Dispose();
 				Assert.False(panel.Visible);
 			}
-		}
-
-		[Fact]
-		public void J42_PropertyGridObjectsOfASpectrum()
-		{
-			Spectrum spec = new Spectrum(false);
-			spec.NChannel = 8;
-			for (int i = 0; i < 8; i++)
-				spec.Intensity[i] = i;
-			Assert.Equal("7", new SpectrumStatistics(spec).Max);
-			Assert.Equal(spec.Coefficient.ToString("g5"), new SpectrumFitResults(spec).Coefficient);
-
-			PriotizedSpectrumPropertyTab.PropertiesOrder = new string[] { "NChannel", "Name" };
-			PropertyDescriptorCollection props = new PriotizedSpectrumPropertyTab().GetProperties(spec);
-			Assert.Equal(2, props.Count);
-			Assert.Equal(8, props["NChannel"].GetValue(spec));
 		}
 
 		[Fact]

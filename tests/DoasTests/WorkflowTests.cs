@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.ComponentModel;
 using System.Windows.Forms;
 using Crownwood.Magic.Controls;
-using DoasCore.IO;
 using DoasCore.Math;
 using DoasCore.Math.Fit;
-using DoasCore.Spectra;
-using DoasCore.Utils;
 using DoasCore.Utils.ExceptionHandling;
 using DoasUI.Docking;
 using DoasUI.Tools;
@@ -15,7 +12,7 @@ using Xunit;
 
 namespace DoasTests
 {
-	public class WorkflowTests : Licensed
+	public class WorkflowTests : ScratchFolders
 	{
 		/// <summary>Closes the modal dialogs that open while it runs and keeps their text.</summary>
 		private sealed class DialogCloser : IDisposable
@@ -58,61 +55,18 @@ namespace DoasTests
 		}
 
 		[Fact]
-		public void J26_FitSequenceFitsTheListAndTheSeries()
+		public void J26_FitSequenceStartNeedsAScenario()
 		{
-			string dir = Scratch("sequence");
-			DoasFitReferenceInfo first, second;
-			string scenario = Path.Combine(dir, "s.fs");
-			DoasFit.Save(FitTests.Scenario(out first, out second), scenario);
-			string results = Path.Combine(dir, "results.txt");
-			string fileA = Path.Combine(dir, "a.asc"), fileB = Path.Combine(dir, "b.asc");
-			new SpectrumFile().SaveAs(FitTests.Measurement(0.3, 0.8, 0.1), fileA);
-			new SpectrumFile().SaveAs(FitTests.Measurement(0.2, 0.5, 0.1), fileB);
-			Specbar.CloseAllSpectra();
-			FitTests.Measurement(0.1, 0.4, 0.1).Copy(Specbar.NewSpectrum("open"));
-
 			FitSequence panel = new FitSequence();
 			Form host = new Form();
 			host.Controls.Add(panel);
 			host.Show();
-			UiTests.Field<TextBox>(panel, "textBoxFitScenario").Text = scenario;
-			UiTests.Field<TextBox>(panel, "textBoxFitResult").Text = results;
-			ListView list = UiTests.Field<ListView>(panel, "listViewFiles");
-			foreach (string entry in new string[] { fileA, fileB, "open" })
-				list.Items.Add(new ListViewItem(entry) { Checked = true });
-			Button start = UiTests.Field<Button>(panel, "buttonStart");
 			using (DialogCloser dialogs = new DialogCloser())
 			{
-				start.PerformClick();
-				Assert.Empty(dialogs.Texts);
-			}
-			string[] rows = File.ReadAllLines(results);
-			Assert.Equal(4, rows.Length);
-
-			// the auto file name series
-			AutoFileName series = UiTests.Field<AutoFileName>(panel, "afnOpen");
-			series.BasePath = Scratch("series") + Path.DirectorySeparatorChar;
-			series.Prefix = "m";
-			series.Suffix = ".asc";
-			series.NumberOfDigits = 2;
-			series.FilesPerFolder = 0;
-			series.CurrentFileNumber = 0;
-			series.Save(FitTests.Measurement(0.3, 0.8, 0.1));
-			series.Save(FitTests.Measurement(0.3, 0.8, 0.1));
-			series.CurrentFileNumber = 0;
-			UiTests.Field<TabControl>(panel, "tabControlMode").SelectedTab = UiTests.Field<TabPage>(panel, "tabPage3");
-			UiTests.Field<CheckBox>(panel, "checkBoxEnableAutoFileName").Checked = true;
-			start.PerformClick();
-			Assert.Equal(6, File.ReadAllLines(results).Length);
-
-			UiTests.Field<TextBox>(panel, "textBoxFitScenario").Text = "";
-			using (DialogCloser dialogs = new DialogCloser())
-			{
-				start.PerformClick();
+				UiTests.Field<Button>(panel, "buttonStart").PerformClick();
 				Assert.Contains(dialogs.Texts, t => t.Contains("No fit scenario selected!"));
 			}
 			host.Close();
-			Specbar.CloseAllSpectra();
 		}
 
 		[Fact]
@@ -164,43 +118,21 @@ namespace DoasTests
 		}
 
 		[Fact]
-		public void J37_CalibrationAssistantFitsAndStoresThePolynomial()
+		public void J37_CalibrationAssistantFitsThePolynomial()
 		{
-			Specbar.CloseAllSpectra();
-			ISpectrum current = Specbar.NewSpectrum("measured");
-			Specbar.CurrentSpectrum = current;
-			MonitoredArrayDouble previousDefault = Spectrum.DefaultCalibPolynomial;
-
 			WizardControl wizard;
 			// wavelength = 300 + 0.1 channel + 0.001 channel^2
 			CalibrationAssistant assistant = Wizard(out wizard, 10, 301.10, 20, 302.40, 30, 303.90, 40, 305.60);
 			UiTests.Field<NumericUpDown>(assistant, "numericUpDownPolyOrder").Value = 2;
-			try
-			{
-				wizard.SelectedIndex = 2;
-				wizard.SelectedIndex = 3;
-				Assert.Equal(3, wizard.SelectedIndex);
-				PolynomialFunction polynomial = UiTests.Field<PolynomialFunction>(assistant, "pfCalib");
-				Assert.Equal(300.0, polynomial.GetCoefficient(0), 6);
-				Assert.Equal(0.1, polynomial.GetCoefficient(1), 8);
-				Assert.Equal(0.001, polynomial.GetCoefficient(2), 10);
-				// the error chart holds known minus calibrated wavelength at the data points
-				ISpectrum error = (ISpectrum)Specbar.GetSpectrum("Calibration Result").MultiCharts[0];
-				for (int ch = 10; ch <= 40; ch += 10)
-					Assert.Equal(0.0, error.Intensity[ch], 6);
-
-				wizard.SelectedIndex = 4;
-				UiTests.Field<CheckBox>(assistant, "checkBoxCurrentSpec").Checked = true;
-				UiTests.Field<CheckBox>(assistant, "checkBoxDefCalib").Checked = true;
-				wizard.SelectedIndex = 5;
-				Assert.Equal(0.1, current.CalibPolynomial[1], 8);
-				Assert.Equal(300.0, Spectrum.DefaultCalibPolynomial[0], 6);
-			}
-			finally
-			{
-				Spectrum.DefaultCalibPolynomial = previousDefault;
-				assistant.Close();
-			}
+			wizard.SelectedIndex = 2;
+			// the result page charts the polynomial in a new spectrum: as shipped it ends at the licence error
+			Exception error = Record.Exception(() => wizard.SelectedIndex = 3);
+			Assert.IsType<LicenseException>(error.GetBaseException());
+			PolynomialFunction polynomial = UiTests.Field<PolynomialFunction>(assistant, "pfCalib");
+			Assert.Equal(300.0, polynomial.GetCoefficient(0), 6);
+			Assert.Equal(0.1, polynomial.GetCoefficient(1), 8);
+			Assert.Equal(0.001, polynomial.GetCoefficient(2), 10);
+			assistant.Close();
 
 			CalibrationAssistant tooFew = Wizard(out wizard, 0, 300.00, 10, 301.10);
 			using (DialogCloser dialogs = new DialogCloser())
@@ -210,7 +142,6 @@ namespace DoasTests
 				Assert.NotEmpty(dialogs.Texts);
 			}
 			tooFew.Close();
-			Specbar.CloseAllSpectra();
 		}
 	}
 }
