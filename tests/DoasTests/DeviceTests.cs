@@ -26,6 +26,33 @@ namespace DoasTests
 			Assert.Contains("Ocean Optics HR4000", list.Items.Cast());
 			Assert.Equal("Triax", list.SelectedItem);
 			panel.Dispose();
+
+			// Initialize runs on a thread of its own; its message is shown on the panel's thread
+			user.SetString("Spectrograph", "Acton");
+			panel = new SpectrographControl();
+			Form host = new Form();
+			host.Controls.Add(panel);
+			host.Show();
+			Acton device = UiTests.Field<Acton>(panel, "specDevice");
+			Assert.Equal(new string[] { "PDA / Spectrograph OK" }, Initialize(panel));
+			device.PortCALBERIA = SerialPort.COM1;
+			Assert.Equal(new string[] { "Spectrograph OK" }, Initialize(panel));
+			host.Close();
+		}
+
+		private static string[] Initialize(SpectrographControl panel)
+		{
+			using (WorkflowTests.DialogCloser dialogs = new WorkflowTests.DialogCloser())
+			{
+				Assert.True(panel.Initialize());
+				DateTime deadline = DateTime.Now.AddSeconds(20);
+				while ((dialogs.Texts.Count == 0 || UiTests.Field<bool>(panel, "bActionRunning")) && DateTime.Now < deadline)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				return dialogs.Texts.ToArray();
+			}
 		}
 
 		[Fact]

@@ -14,8 +14,8 @@ namespace DoasTests
 {
 	public class WorkflowTests : ScratchFolders
 	{
-		/// <summary>Closes the modal dialogs that open while it runs and keeps their text.</summary>
-		private sealed class DialogCloser : IDisposable
+		/// <summary>Closes the modal dialogs that open while it runs and keeps their text (and the thread they are on).</summary>
+		internal sealed class DialogCloser : IDisposable
 		{
 			public readonly List<string> Texts = new List<string>();
 			private readonly Timer timer = new Timer();
@@ -28,7 +28,7 @@ namespace DoasTests
 					foreach (Form form in new List<Form>(EnumerateForms()))
 						if (form is ExceptionInfoForm || form.GetType().Name.Contains("MessageBox"))
 						{
-							Texts.Add(form is ExceptionInfoForm ? ((ExceptionInfoForm)form).Details : form.Text + " " + string.Join(" ", Labels(form)));
+							Texts.Add((form.InvokeRequired ? "on another thread: " : "") + (form is ExceptionInfoForm ? ((ExceptionInfoForm)form).Details : form.Text + " " + string.Join(" ", Labels(form))));
 							form.Close();
 						}
 				};

@@ -353,10 +353,22 @@ namespace DoasUI.Docking
 
 		}
 
-		// Shows and error message box
+		// Shows an error message box, made and shown on the panel's thread; the device thread waits for it
 		private void ShowError(string szError)
 		{
-			MessageBox.Show(szError,"PDA / Spectrograph",MessageBoxButtons.OK,MessageBoxIcon.Error);
+			this.Invoke(new MethodInvoker(delegate { MessageBox.Show(szError,"PDA / Spectrograph",MessageBoxButtons.OK,MessageBoxIcon.Error); }));
+		}
+
+		// Shows the error of a device action in the exception dialog, made and shown on the panel's
+		// thread; the device thread waits for it
+		private void ShowDeviceError(System.Exception e)
+		{
+			this.Invoke(new MethodInvoker(delegate
+			{
+				DoasCore.Utils.ExceptionHandling.ExceptionInfo info=new DoasCore.Utils.ExceptionHandling.ExceptionInfo(new DoasCore.Device.DeviceNotPresent(e));
+				DoasCore.Utils.ExceptionHandling.ExceptionInfoForm infoform=new DoasCore.Utils.ExceptionHandling.ExceptionInfoForm(info);
+				infoform.ShowDialog();
+			}));
 		}
 
 		private void buttonInitializeCallback()
@@ -372,7 +384,7 @@ namespace DoasUI.Docking
 						ShowError("An error occured during initialization of the device!");
 					}
 					else
-						MessageBox.Show("Initialization was successful!","Spectrograph",MessageBoxButtons.OK,MessageBoxIcon.Information);
+						this.Invoke(new MethodInvoker(delegate { MessageBox.Show("Initialization was successful!","Spectrograph",MessageBoxButtons.OK,MessageBoxIcon.Information); }));
 
 					specDevice.CopySettings(newSpec);
 				
@@ -380,9 +392,7 @@ namespace DoasUI.Docking
 				}
 				catch(System.Exception e)
 				{
-					DoasCore.Utils.ExceptionHandling.ExceptionInfo info=new DoasCore.Utils.ExceptionHandling.ExceptionInfo(new DoasCore.Device.DeviceNotPresent(e));
-					DoasCore.Utils.ExceptionHandling.ExceptionInfoForm infoform=new DoasCore.Utils.ExceptionHandling.ExceptionInfoForm(info);
-					infoform.ShowDialog();
+					ShowDeviceError(e);
 				}
 
 			}
@@ -442,9 +452,7 @@ namespace DoasUI.Docking
 				}
 				catch(System.Exception e)
 				{
-					DoasCore.Utils.ExceptionHandling.ExceptionInfo info=new DoasCore.Utils.ExceptionHandling.ExceptionInfo(new DoasCore.Device.DeviceNotPresent(e));
-					DoasCore.Utils.ExceptionHandling.ExceptionInfoForm infoform=new DoasCore.Utils.ExceptionHandling.ExceptionInfoForm(info);
-					infoform.ShowDialog();
+					ShowDeviceError(e);
 				}
 			}
 			StopAction();
@@ -543,9 +551,7 @@ namespace DoasUI.Docking
 				}
 				catch(System.Exception e)
 				{
-					DoasCore.Utils.ExceptionHandling.ExceptionInfo info=new DoasCore.Utils.ExceptionHandling.ExceptionInfo(new DoasCore.Device.DeviceNotPresent(e));
-					DoasCore.Utils.ExceptionHandling.ExceptionInfoForm infoform=new DoasCore.Utils.ExceptionHandling.ExceptionInfoForm(info);
-					infoform.ShowDialog();
+					ShowDeviceError(e);
 				}
 			}
 			StopAction();
