@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DoasTests
 {
-	public class WorkflowTests : ScratchFolders
+	public class WorkflowTests
 	{
 		/// <summary>Closes the modal dialogs that open while it runs and keeps their text (and the thread they are on).</summary>
 		internal sealed class DialogCloser : IDisposable
