@@ -1213,7 +1213,7 @@ namespace DoasUI.Chart
             // The scroll position is reset first, because child locations are given relative to
             // the scrolled view.
             this.AutoScrollPosition = new Point(0, 0);
-            PrepareChartLayout(newSize, slCharts.Count);
+            PrepareChartLayout(newSize, alSpecs.Count);
 
 
             int i = 0;
