@@ -136,6 +136,10 @@ namespace DoasUI.Docking
 		{
 			// Reuses the rows built by UpdateInfo by index, so it assumes the channel count has
 			// not changed since Device was set.
+			if (adcDevice == null)
+			{
+				return;
+			}
 			for (int i=0; i < adcDevice.NumADCChannels; i++)
 			{
 				listView1.Items[i].SubItems[1].Text = adcDevice.GetADCChannel(i).ToString("f2") + adcDevice.ADCChannelUnits[i];
