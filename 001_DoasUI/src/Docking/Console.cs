@@ -56,7 +56,7 @@ namespace DoasUI.Docking {
 				if( TextLength + szBuffer.Length >= maxSize ) {
 					if (szBuffer.Length >= maxSize) {
 						Text = szBuffer.Substring(szBuffer.Length-maxSize,maxSize-1);
-					} else if( szBuffer.Length >= maxSize ) {
+					} else if( szBuffer.Length > TextLength ) {
 						length = maxSize - szBuffer.Length;
 						Text = Text.Substring(Text.Length - length, length) + szBuffer;
 					} else {
