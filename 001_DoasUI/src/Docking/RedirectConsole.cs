@@ -55,6 +55,17 @@ namespace DoasUI.Docking {
 			UserInterfaceReader source = (UserInterfaceReader)objSender;
 			source.CharBuffer = PeekInput();
 		}
+
+		protected override void Dispose(bool disposing) {
+			if (disposing) {
+				UserInterfaceWriter.AlertEvent -= new HMIMessageHandler(OnAlert);
+				UserInterfaceWriter.WriteEvent -= new HMIMessageHandler(OnWrite);
+				UserInterfaceReader.PeekInputEvent -= new HMIMessageHandler(OnPeekInput);
+				UserInterfaceReader.QueryInputEvent -= new HMIMessageHandler(OnQueryInput);
+				UserInterfaceReader.QueryLineInputEvent -= new HMIMessageHandler(OnQueryLineInput);
+			}
+			base.Dispose(disposing);
+		}
 		/// <summary>
 		/// Out and Error both go to the same writer. A second call overwrites the saved streams
 		/// with this console's own.
