@@ -98,12 +98,12 @@ namespace DoasUI.Docking
 
 				string[] scripts = new string[comboBoxScript.Items.Count];
 				comboBoxScript.Items.CopyTo(scripts, 0);
-				// Only the last MaxDropDownItems entries are persisted. With 12 items and
-				// MaxDropDownItems 8, the copy starts at index 4 and saves items 4..11; an empty
-				// list saves an empty array.
+				// Only the first MaxDropDownItems entries (the most recent) are persisted. With 12
+				// items and MaxDropDownItems 8, the copy starts at index 0 and saves items 0..7; an
+				// empty list saves an empty array.
 				string[] savedScripts = new string[Math.Min(comboBoxScript.Items.Count, comboBoxScript.MaxDropDownItems)];
 				
-				Array.Copy(scripts, scripts.Length-savedScripts.Length, savedScripts, 0, savedScripts.Length);
+				Array.Copy(scripts, 0, savedScripts, 0, savedScripts.Length);
 				confUser.SetStringArray("Scripts", savedScripts);
 
 				if (components != null) 
