@@ -275,6 +275,8 @@ namespace DoasUI.Docking
 			// The displayed name is looked up from the key so the combo box selection matches the
 			// entries built in the constructor.
 			string name=confMachineDevice.GetString("Name",device);
+			if (name==null || name=="")
+				name=device;
 			confMachineDevice.Section="Spectrograph";
 			comboBoxDevice.SelectedItem=name;
 			try
@@ -333,6 +335,8 @@ namespace DoasUI.Docking
 			{
 				confMachineDevice.Section="Spectrograph\\"+key;
 				string name=confMachineDevice.GetString("Name",key);
+				if (name==null || name=="")
+					name=key;
 				if (name==currName)
 				{
 					// Remembers the previously configured key so the old device can be restored
@@ -516,8 +520,11 @@ namespace DoasUI.Docking
 
 			// The current count and exposure are saved before each scan so they persist across
 			// sessions.
-			confUserDevice.SetInt32("NumScans",specDevice.NumScans);
-			confUserDevice.SetDouble("ExposureTime",specDevice.ExposureTime);
+			if (specDevice!=null)
+			{
+				confUserDevice.SetInt32("NumScans",specDevice.NumScans);
+				confUserDevice.SetDouble("ExposureTime",specDevice.ExposureTime);
+			}
 
 			System.Threading.Thread newThread=new System.Threading.Thread(new System.Threading.ThreadStart(buttonScanCallback));
 			newThread.IsBackground=true;
