@@ -116,8 +116,10 @@ namespace DoasUI.Tools
 		{
 			get 
 			{
-				// Returns the item's text as a string. This throws a NullReferenceException when
+				// Returns the item's text as a string, or null when
 				// nothing is selected.
+				if (comboBoxSelect.SelectedItem == null)
+					return null;
 				return comboBoxSelect.SelectedItem.ToString();
 			}
 
