@@ -346,10 +346,10 @@ public class MSI
 	/// The bool parameters marshal as 4-byte Win32 BOOL values.
 	/// </summary>
 	[DllImport("msi.dll")]
-	public static extern ERROR MsiProcessAdvertiseScript(string szScriptFile, string szIconFolder, string hRegData, bool fShortcuts, bool fRemoveItems);
+	public static extern ERROR MsiProcessAdvertiseScript(string szScriptFile, string szIconFolder, IntPtr hRegData, bool fShortcuts, bool fRemoveItems);
 
 	[DllImport("msi.dll")]
-	public static extern ERROR MsiAdvertiseScript(string szScriptFile, uint dwFlags, StringBuilder phRegData, bool fRemoveItems);
+	public static extern ERROR MsiAdvertiseScript(string szScriptFile, uint dwFlags, IntPtr phRegData, bool fRemoveItems);
 
 	/// <summary>
 	/// Buffers whose names end in 39 receive a braced GUID: 38 characters plus the terminator, so
