@@ -38,7 +38,8 @@ namespace DoasCore.Device
 					}
 
 				} catch (System.Exception) {
-					madActonCalibPoly = null;
+					for (int j = 0; j < MAXGRATINGS; ++j)
+						madActonCalibPoly[j] = new MonitoredArrayDouble();
 				}
 
 			// read the reverse spectrum flag and cache it
