@@ -46,7 +46,8 @@ namespace DoasCore.Device
 					}
 
 				} catch (Exception) {
-					madCALBERIAAutoCalibPoly = null;
+					for (int i = 0; i < MAXGRATINGS; ++i)
+						madCALBERIAAutoCalibPoly[i] = new MonitoredArrayDouble();
 				}
 			}
 
