@@ -47,9 +47,9 @@ namespace DoasCore.Device {
                 }
                 catch (Exception)
                 {
-                    // A read failure leaves the table null, so a later instance tries to load it
-                    // again.
-                    madCALBERIAFixedCalibPoly = null;
+                    // A read failure leaves an empty polynomial in every slot of the table.
+                    for (int i = 0; i < MAXGRATINGS; i++)
+                        madCALBERIAFixedCalibPoly[i] = new MonitoredArrayDouble();
                 }
             }
 
