@@ -96,7 +96,6 @@ namespace DoasCore.Device
                     // transfer the current polynomial calibration to the spectrum...
                     if( CalibrationPolynomial != null && CalibrationPolynomial.Count > 0 )
                         specData.CalibPolynomial = CalibrationPolynomial;
-                    specData.ResumeEvents();
                     return true;
                 }
             }
@@ -120,7 +119,6 @@ namespace DoasCore.Device
                     // transfer the current polynomial calibration to the spectrum...
                     if (CalibrationPolynomial != null && CalibrationPolynomial.Count > 0)
                         specData.CalibPolynomial = CalibrationPolynomial;
-                    specData.ResumeEvents();
                     return true;
                 }
             }
