@@ -230,7 +230,8 @@ namespace DoasCore.IO
 							if(str[0] == ';' || str[0] == '#') break;
 							// A parse error here leaves the loop; what happens next depends on how
 							// many rows were read.
-							rec[numPresent] = Double.Parse(str, ci);
+							if(numPresent < numColumns)
+								rec[numPresent] = Double.Parse(str, ci);
 							numPresent++;
 						}
 					}
