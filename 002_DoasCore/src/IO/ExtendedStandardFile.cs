@@ -169,7 +169,7 @@ namespace DoasCore.IO
 
 		private void SkipWhiteSpace(string szLine, ref int iIdx)
 		{
-			while (char.IsWhiteSpace(szLine, iIdx))
+			while (iIdx < szLine.Length && char.IsWhiteSpace(szLine, iIdx))
 				iIdx++;
 		}
 
@@ -559,6 +559,8 @@ namespace DoasCore.IO
 				// Reihenfolge von Namen = Format (Type - Wert) ist wie folgt:
 				// Name, dann Gleichheitszeichen, auf diesen dann den Type auslesen
 				// Danach Wert-Parsen.
+				if (line.Trim().Length == 0)
+					continue;
 				int iDimension = -1;
 				int iIdx = 0;
 				string szName = ReadName(line, ref iIdx);
@@ -581,13 +583,13 @@ namespace DoasCore.IO
 
 				if (szName == "FitLow")
 				{
-					spec.FitLow = spec.FitLow;
+					spec.FitLow = Convert.ToInt32(objItem, ci);
 					continue;
 				}
 
 				if (szName == "FitHigh")
 				{
-					spec.FitHigh = spec.FitHigh;
+					spec.FitHigh = Convert.ToInt32(objItem, ci);
 					continue;
 				}
 
@@ -616,13 +618,13 @@ namespace DoasCore.IO
 
 				if (szName == "IntegrationTime")
 				{
-					spec.ExposureTime = Convert.ToInt32(objItem);
+					spec.ExposureTime = Convert.ToDouble(objItem, ci);
 					continue;
 				}
 
 				if (szName == "Elevation")
 				{
-					spec.ElevationAngle = Convert.ToDouble(objItem);
+					spec.ElevationAngle = Convert.ToDouble(objItem, ci);
 					continue;
 				}
 
@@ -635,7 +637,7 @@ namespace DoasCore.IO
 				// Sonderfall Temperatur
 				if (szName.IndexOf("TempWarm") >= 0)
 				{
-					spec.TemperatureAmbient = System.Convert.ToDouble(objItem);
+					spec.TemperatureAmbient = System.Convert.ToDouble(objItem, ci);
 					continue;
 				}
 
