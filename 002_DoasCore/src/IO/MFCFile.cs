@@ -49,7 +49,7 @@ namespace DoasCore.IO
 			if (spec.CalibPolynomial != null && spec.CalibPolynomial.Count > 0)
 			{
 				// Eichpolynom verwenden.
-				for (i = 0; i < spec.CalibPolynomial.Count; i++)
+				for (i = 0; i < spec.CalibPolynomial.Count && i < coefs.Length; i++)
 				{
 					coefs[i] = spec.CalibPolynomial[i];
 				}
