@@ -4,8 +4,8 @@ namespace  DoasCore.Math
 	{
 		public const double NearlyZero = 1E-25;
 		public const double Delta = 1E-3;
-		public const double PositiveInfinity = 1E-25;
-		public const double NegativeInfinity = 1E-25;
+		public const double PositiveInfinity = double.PositiveInfinity;
+		public const double NegativeInfinity = double.NegativeInfinity;
 
 		public ConstDefinitions()
 		{
