@@ -1110,7 +1110,6 @@ namespace DoasCore.Math
 				specFitRes.IsWavelengthValid = false;
 			bool bLastMarker = specFitRes.EnableMathMarker;
 			specFitRes.EnableMathMarker = false;
-			specFitRes.EnableMathMarker = bLastMarker;
 			switch(displayScale)
 			{
 				case Scale.Intensity:
@@ -1126,6 +1125,7 @@ namespace DoasCore.Math
 				default:
 					throw(new Exception("Unsupported display scale!"));
 			}
+			specFitRes.EnableMathMarker = bLastMarker;
 
 			int iChannelMin = df.TargetSpectrum.NChannel - 1;
 			int iChannelMax = 0;
