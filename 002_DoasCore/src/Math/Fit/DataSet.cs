@@ -148,9 +148,9 @@ namespace DoasCore.Math.Fit
 				return 1.0;
 			if (mXData[i] == fXValue)
 				return mError[i];
-			else if (i < mXData.Size-1)
+			else if (mXData.Size > 1)
 			{
-				int	iMin = i, iMax = i + 1;
+				int	iMin = (i > 0) ? i - 1 : 0, iMax = iMin + 1;
 				// Below the first point i is 0, so alpha is negative and the error is extrapolated
 				// from the first two points; with a single point its error is returned.
 				double alpha = (fXValue-mXData[iMin]) / (mXData[iMax]-mXData[iMin]);
@@ -181,9 +181,9 @@ namespace DoasCore.Math.Fit
 					vError[i] = 1.0;
 				else if (mXData[k] == vXValues[i])
 					vError[i] = mError[k];
-				else if (k < iXSize-1)
+				else if (iXSize > 1)
 				{
-					int	iMin = k, iMax = k + 1;
+					int	iMin = (k > 0) ? k - 1 : 0, iMax = iMin + 1;
 					double alpha = (vXValues[i]-mXData[iMin]) / (mXData[iMax]-mXData[iMin]);
 					vError[i] = (1.0 - alpha)*mError[iMin] + alpha*mError[iMax];
 				}
