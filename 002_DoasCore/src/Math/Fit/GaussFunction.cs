@@ -11,7 +11,7 @@ namespace DoasCore.Math.Fit
 		private bool mNormAmp;
 
 		// normalization constant for the Gaussian amplitude (dependent on the sigma parameter)
-		private double amplitudeNormalization = System.Math.Sqrt(2 * System.Math.PI);
+		private double amplitudeNormalization = 1 / System.Math.Sqrt(2 * System.Math.PI);
 
 		// ratio that transforms sigma into the full width at half maximum:
 		// FWHM = 2 sqrt(2 ln(2)) * sigma
@@ -161,7 +161,7 @@ namespace DoasCore.Math.Fit
 			{
 				if(mNormAmp)
 				{
-					return amplitudeNormalization;
+					return 1/(System.Math.Sqrt(2*System.Math.PI)*Sigma);
 				}
 				return mLinearParams.FullParameter[0];
 			}
@@ -177,7 +177,7 @@ namespace DoasCore.Math.Fit
 			{
 				if(mNormAmp)
 				{
-					return 1/(System.Math.Sqrt(2*System.Math.PI)*SigmaError);
+					return SigmaError/(System.Math.Sqrt(2*System.Math.PI)*Sigma*Sigma);
 				}
 				return mLinearParams.FullParameterError[0];
 			}
