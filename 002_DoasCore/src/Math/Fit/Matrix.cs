@@ -82,7 +82,7 @@ namespace DoasCore.Math.Fit
 			Data = mSecond.Data;
 			mSizeX = iCols;
 			mSizeY = iRows;
-			mLineOffset = System.Math.Max(mSecond.mSizeX, mSecond.mLineOffset);			
+			mLineOffset = mSecond.mLineOffset;			
 		}
 		
 		/// protected member data access
@@ -316,8 +316,8 @@ namespace DoasCore.Math.Fit
 		/// element access using two indices
 		public double this[int iRow, int iCol] 
 		{
-			get { return mData[iRow + iCol * mLineOffset]; }
-			set { mData[iRow + iCol * mLineOffset] = value; }
+			get { return mRows[iRow][iCol]; }
+			set { mRows[iRow][iCol] = value; }
 		}
 
 		/// get a vector object that points to one matrix line
@@ -447,11 +447,11 @@ namespace DoasCore.Math.Fit
 		// multiply this matrix with another matrix
 		public Matrix Mul (Matrix mOperant)
 		{			
-			Matrix mTemp = new Matrix(mSizeY, mSizeY);
+			Matrix mTemp = new Matrix(mOperant.NoCols, mSizeY);
 			
 			for(int i = 0; i < mSizeY; i++) 
 			{
-				for(int k = 0; k < mSizeY; k++) 
+				for(int k = 0; k < mOperant.NoCols; k++) 
 				{
 					double fHold=0;
 					for(int j = 0; j < mSizeX; j++) 
