@@ -291,9 +291,6 @@ namespace DoasCore.Math.Fit
 					fResult *= this[j].GetNonlinearParamSlope(fXValues, iParamID, bFixedID);
 							break;
 					}
-
-					//	multiply it by the operation result
-					fResult *= GetLinearBasisFunction(fXValues, iParamID, bFixedID);
 				}
 			}
 			
@@ -432,8 +429,8 @@ namespace DoasCore.Math.Fit
 				if(iParamID < iLinearParamSize)
 				{	vBasisFunctions.Add(GetOperandSlopes(vXValues, i, iParamID, bFixedID, SlopeMode.LinearParam));
 					
-					// The fixed-to-full translation here runs even when bFixedID is false.
-					int iInternalParamID = this[i].LinearParameterVector.GetFixed2FullParameterIndex(iParamID);
+					// A fixed id is translated to a full id for the link lookup.
+					int iInternalParamID = bFixedID ? this[i].LinearParameterVector.GetFixed2FullParameterIndex(iParamID) : iParamID;
 					for(j=0; j < iOperandsCount; j++)
 					{	if(j != i)
 						{   int iParamID2= this[i].LinearParameterVector.GetLinkTargetParamID(iInternalParamID, this[j].LinearParameterVector);
