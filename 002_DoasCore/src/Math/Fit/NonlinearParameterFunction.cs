@@ -265,7 +265,7 @@ namespace DoasCore.Math.Fit
 			if (bInvalid)
 				return double.MaxValue;
 			
-			return pfOperand.GetNonlinearPenalty(fChiSquare);
+			return pfOperand.GetNonlinearPenalty(fChiSquare) + pfOperand.GetLinearPenalty(fChiSquare);
 		}
 
 		public override double GetNonlinearParamSlope (double fXValue, int iParamID, bool bFixedID)
