@@ -112,7 +112,7 @@ namespace DoasCore.Math.Fit
                 for(iParamID2 = iInternalSize-1; iParamID2 >= (iParamID+1); iParamID2--)
                 {   if(mIndex[iParamID2] != -1)
                     {   mIndex[iParamID2]--;
-                        mBackIndex[iIndex]= iParamID2;
+                        mBackIndex[mIndex[iParamID2]]= iParamID2;
                     }
                 }
                 // Shrinking mParams drops the last compacted slot, so the free count stays equal
@@ -186,6 +186,7 @@ namespace DoasCore.Math.Fit
             for(i= iInternalSize-1; i >= (iParamID+1); i--)
             {   if(mIndex[i] != -1)
                 {   iMaxIndex= mIndex[i]++;
+                    mBackIndex[mIndex[i]]= i;
                 }
             }
 
@@ -649,15 +650,14 @@ namespace DoasCore.Math.Fit
         }
 
         /// <summary>
-        /// Loops over compacted slots. The default is read by full index, and SetParameter is
-        /// handed the compacted slot i as if it were a full id, so the two index spaces only match
-        /// while no parameter is fixed.
+        /// Loops over compacted slots. Each slot is translated to its full index, which is used
+        /// both to read the default and to set the parameter.
         /// </summary>
         public void Reset()
         {
             int i;
             for(i= 0; i < Size; i++)
-                SetParameter(i, mDefaultParameter[GetFixed2FullParameterIndex(i)]);
+                SetParameter(GetFixed2FullParameterIndex(i), mDefaultParameter[GetFixed2FullParameterIndex(i)]);
         }
 
         /// <summary>
