@@ -540,10 +540,10 @@ namespace DoasCore.Math.Fit
 			{
 				case EModelParam.COEFFICIENT:
 					// Limits are mapped into the stored, negated space; negation reverses their
-					// order, so they are swapped back to keep low <= high. Unlike the value
-					// setters, no AmplitudeScale factor is applied here.
-					fLowLimit *= -1;
-					fHighLimit *= -1;
+					// order, so they are swapped back to keep low <= high. Like the value
+					// setters, the AmplitudeScale factor is applied here.
+					fLowLimit *= -AmplitudeScale;
+					fHighLimit *= -AmplitudeScale;
 					if( fLowLimit > fHighLimit )
 					{
 						double fTemp = fLowLimit;
