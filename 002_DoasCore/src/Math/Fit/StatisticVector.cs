@@ -93,7 +93,7 @@ namespace DoasCore.Math.Fit
 		{
 			// A size of zero or less means the whole vector. Sorting is in place with pairwise
 			// exchanges, O(n²), so shared buffers see the new order.
-			if (iSize <= 0) iSize =Size;
+			if (iSize <= 0) iSize =Size - iOffset;
 			int iLimit = iOffset + iSize;
 			int iIdx, iJdx;
 			if (bAscend)
@@ -155,7 +155,7 @@ namespace DoasCore.Math.Fit
 		{
 			// A size of zero or less means the whole vector. Each element is squared in place, for
 			// example -3 becomes 9.
-			if (iSize <= 0) iSize =Size;
+			if (iSize <= 0) iSize =Size - iOffset;
 			int	iIdx;
 			int	iLimit = iOffset + iSize;
 			for (iIdx = iOffset; iIdx < iLimit; iIdx++)
@@ -195,7 +195,7 @@ namespace DoasCore.Math.Fit
 		{
 			// A size of zero or less means the whole vector. The absolute values overwrite the
 			// elements.
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			int	iIdx;
 			int	iLimit = iOffset + iSize;
 			for (iIdx = iOffset; iIdx < iLimit; iIdx++)
@@ -234,7 +234,7 @@ namespace DoasCore.Math.Fit
 		public double Sum(int iOffset, int iSize) //Summe
 		{
 			// A size of zero or less means the whole vector. An empty vector sums to 0.
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			int iIdx;
 			int iLimit = iOffset + iSize;
 			double fSum = 0;
@@ -279,7 +279,7 @@ namespace DoasCore.Math.Fit
 		{
 			// Each element is divided by its error, for example 6/2 + 4/4 = 4. A zero error gives
 			// infinity or NaN.
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			int iIdx;
 			int iLimit = iOffset + iSize;
 			double fSum = 0;
@@ -323,7 +323,7 @@ namespace DoasCore.Math.Fit
 		public double SquareSum(int iOffset, int iSize)
 		{
 			// A size of zero or less means the whole vector. For example, (1,2,3) gives 14.
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			int iIdx;
 			int iLimit = iOffset + iSize;
 			double fSum = 0;
@@ -367,7 +367,7 @@ namespace DoasCore.Math.Fit
 		{
 			// Sum of (value/error)². For example, value 6 with error 2 contributes 9. A zero error
 			// gives infinity or NaN.
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			int iIdx;
 			int iLimit = iOffset + iSize;
 			double fSum = 0;
@@ -410,7 +410,7 @@ namespace DoasCore.Math.Fit
 		/// <returns>The average of all vector elements.</returns>
 		public double Average(int iOffset, int iSize)
 		{
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			// An empty vector returns 0 instead of dividing by zero.
 			if (iSize == 0) return 0;
 			return Sum(iOffset, iSize) / iSize;
@@ -446,7 +446,7 @@ namespace DoasCore.Math.Fit
 		/// <returns>The variance of the vector elements.</returns>
 		public double Variance(int iOffset, int iSize)
 		{
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			if (iSize == 0) return 0.0;
 			double fAvg = Average(iOffset, iSize);
 			int iLimit = iOffset + iSize;
@@ -525,7 +525,7 @@ namespace DoasCore.Math.Fit
 		/// <returns>The median of the vector elements.</returns>
 		public double Median(int iOffset, int iSize)
 		{
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			// Works on a copy of the range, so the vector's own order stays untouched.
 			StatisticVector vTemp = new StatisticVector();
 			vTemp.Copy(SubVector(iOffset, iSize));
@@ -546,9 +546,9 @@ namespace DoasCore.Math.Fit
 		/// </summary>
 		public void ForwardDiff(int iOffset, int iSize)
 		{
-			if (iSize <= 0) iSize = Size;
+			if (iSize <= 0) iSize = Size - iOffset;
 			int iIdx;
-			int iSmaller = System.Math.Min(iSize-1, Size-1);
+			int iSmaller = System.Math.Min(iOffset+iSize-1, Size-1);
 			// Element i becomes x[i+1] - x[i]. The last slot has no successor and repeats the
 			// final difference. For example, (1,4,9,16) becomes (3,5,7,7).
 			double fTemp2 = this[iOffset];
@@ -561,7 +561,7 @@ namespace DoasCore.Math.Fit
 				this[iIdx] = fTemp2 - fTemp1; // forward difference
 			}
 			double	fLast = this[iIdx-1];
-			for (; iIdx < iSize; iIdx++) this[iIdx] = fLast; 
+			for (; iIdx < iOffset + iSize; iIdx++) this[iIdx] = fLast; 
 		}
 
 		/// <summary>
