@@ -317,7 +317,7 @@ namespace DoasCore.Math.Fit
 				{
 					// The owning operand's basis value takes that operand's sign: + for operand 0,
 					// - for the others.
-					fBasis = pfOp.GetLinearBasisFunction(fXValue, iParamID);
+					fBasis = pfOp.GetLinearBasisFunction(fXValue, iParamID, bFixedID);
 					if (iOp > 0) fBasis = -fBasis; // Minus
 					
 					if (bFixedID) iFullParamID = pvLinear.GetFixed2FullParameterIndex(iParamID);
