@@ -189,7 +189,7 @@ namespace DoasCore.Math.Fit
                 int Count = bFixedID ? Parameters.Size : Parameters.FullParameterSize;
                 if (iParamID < Count)
                 {
-                    fResult = Operand.GetLinearBasisFunction(fXValue, iParamID);
+                    fResult = Operand.GetLinearBasisFunction(fXValue, iParamID, bFixedID);
 
                     int FullParamID = bFixedID
                                           ? Parameters.GetFixed2FullParameterIndex(iParamID)
@@ -236,7 +236,9 @@ namespace DoasCore.Math.Fit
                 {
                     Operand.GetLinearBasisFunctions(vXValues, vBasisFunctions, iParamID, bFixedID);
                     
-                    int FullParamID = Parameters.GetFixed2FullParameterIndex(iParamID);
+                    int FullParamID = bFixedID
+                                          ? Parameters.GetFixed2FullParameterIndex(iParamID)
+                                          : iParamID;
                     for (int i = 0; i < OperandsCount; i++)
                     {
                         if (i != j)
