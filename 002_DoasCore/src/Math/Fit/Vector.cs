@@ -38,11 +38,11 @@ namespace DoasCore.Math.Fit
 		public Vector(Vector vSecond, int iStart, int iSize)
 		{
 			// The subvector shares its buffer with vSecond, so writes through either one change
-			// both. The offsets stack: a view at 2 of a view at 3 starts at element 5 of the
-			// buffer.
+			// both. The offsets stack: with step 1, a view at 2 of a view at 3 starts at element 5
+			// of the buffer.
 			StepSize = vSecond.StepSize;
 			Data	 = vSecond.Data;
-			iOffset = iStart + vSecond.Offset;
+			iOffset = iStart * vSecond.StepSize + vSecond.Offset;
 			this.iLength = iSize;
 		}
 
@@ -706,9 +706,9 @@ namespace DoasCore.Math.Fit
 		/// <returns>The minimum element.</returns>
 		public double Min(int iStart, int iSize)
 		{
-			// A negative size means the whole vector. The first element is read before any check,
-			// so an empty range throws.
-			if (iSize < 0) iSize = Size;
+			// A negative size means the rest of the vector from iStart. The first element is read
+			// before any check, so an empty range throws.
+			if (iSize < 0) iSize = Size - iStart;
 			double fMin = this[iStart];
 			int iStop = iStart+iSize;
 			for (int iIdx = iStart+1; iIdx < iStop; iIdx++)
@@ -746,8 +746,8 @@ namespace DoasCore.Math.Fit
 		/// <returns>The maximum element.</returns>
 		public double Max(int iStart, int iSize)
 		{
-			// A negative size means the whole vector. As in Min, an empty range throws.
-			if (iSize < 0) iSize = Size;
+			// A negative size means the rest of the vector from iStart. As in Min, an empty range throws.
+			if (iSize < 0) iSize = Size - iStart;
 			double fMax = this[iStart];
 			int iStop = iStart+iSize;
 			for (int iIdx = iStart+1; iIdx < iStop; iIdx++)
@@ -785,7 +785,7 @@ namespace DoasCore.Math.Fit
 		/// <returns>The calculated offset.</returns>
 		public double BiasAdjust(int iStart, int iSize)
 		{
-			if (iSize < 0) iSize = Size;
+			if (iSize < 0) iSize = Size - iStart;
 			// The returned value is the minimum of the given range.
 			double fMin = Min(iStart, iSize);
 			Sub(fMin);
@@ -821,7 +821,7 @@ namespace DoasCore.Math.Fit
 		/// <returns>The calculated normalization factor.</returns>
 		public double Normalize(int iStart, int iSize)
 		{
-			if (iSize < 0) iSize = Size;
+			if (iSize < 0) iSize = Size - iStart;
 			// The divisor is the largest absolute value. For (-4, 2) it is 4, which gives (-1,
 			// 0.5). An all-zero vector divides by 0 and yields NaN.
 			double fMaxAbs = System.Math.Max(System.Math.Abs(Max(iStart, iSize)), System.Math.Abs(Min(iStart, iSize)));
