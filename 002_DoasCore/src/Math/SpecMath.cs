@@ -1173,14 +1173,14 @@ public class SpecMath
 		
 		int iLeft, iCenter, iRight;
 		vDensityFine.FindStrongestAbsorption(out iLeft, out iCenter, out iRight);
-		// Success requires distinct left, centre and right indices. These indices are relative to
-		// MathLow.
+		// Success requires distinct left, centre and right indices. The indices are relative to
+		// MathLow, so MathLow is added for the markers.
 		if (iLeft != iCenter && iCenter != iRight)
 		{
 			specSpec.SuspendEvents();
-			specSpec.OpticalDensityLeft = iLeft;
-			specSpec.OpticalDensityCenter = iCenter;
-			specSpec.OpticalDensityRight = iRight;
+			specSpec.OpticalDensityLeft = iLeft + iLow;
+			specSpec.OpticalDensityCenter = iCenter + iLow;
+			specSpec.OpticalDensityRight = iRight + iLow;
 			specSpec.ResumeEvents();
 			return true;
 		}
@@ -1443,8 +1443,8 @@ public class SpecMath
 				fSum += a[xptr+iBeginA] * b[j+iBeginB];
 				xptr++;
 			}
-			// Results go to channels 0..iSizeA-1 of the copy, not to MathLow onward.
-			specRes.Intensity[i] = fSum / (jmax - jmin);
+			// Results go to the math range of the copy, from MathLow onward.
+			specRes.Intensity[i + iBeginA] = fSum / (jmax - jmin);
 		}
 		return specRes;
 	}
@@ -1552,8 +1552,8 @@ public class SpecMath
 			kernelPrepared = normalized;
 		}
 
-		// The source argument is ignored here and Specbar.CurrentSpectrum is convolved instead.
-		return Convolute(Specbar.CurrentSpectrum, kernelPrepared, specTarget);
+		// The given source is convolved with the prepared kernel.
+		return Convolute(specSource, kernelPrepared, specTarget);
 	}
 
 	/// <summary>
