@@ -95,7 +95,7 @@ namespace DoasCore.Script
 			}
 
 			// The executing thread is recorded so TerminateScript, SuspendScript, ResumeScript and
-			// StopScript can reach it; it is cleared only on normal completion.
+			// StopScript can reach it; it is cleared when the run ends.
 			thScript = System.Threading.Thread.CurrentThread;
 			
 			if (ciScriptCulture != null)
@@ -153,8 +153,10 @@ namespace DoasCore.Script
 				seScriptErrors[0].Message = e.Message;
 				throw;
 			}
-
-			thScript = null;
+			finally
+			{
+				thScript = null;
+			}
 		}
 
 		private delegate void CompileAndExecuteScriptFileRoutine(string[] arrayScriptFile, string[] szArgs);
@@ -166,6 +168,7 @@ namespace DoasCore.Script
 		{
 			// Clears any earlier stop request so that a new run is not stopped at once.
 			bScriptStopping = false;
+			seScriptErrors = null;
 
             cesfAsync	= new CompileAndExecuteScriptFileRoutine(CompileAndExecuteScriptFile);
             // No callback is given; completion is detected by polling IsScriptFinished or by
