@@ -163,7 +163,10 @@ namespace DoasCore.Spectra
 		public override void Remove(object key)
 		{
 			ISpectrum specData = this[key];
-			RemoveChangedCallback(specData);
+			if (specData != null)
+			{
+				RemoveChangedCallback(specData);
+			}
 			base.Remove(key);
 		}
 
