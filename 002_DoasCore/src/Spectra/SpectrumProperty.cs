@@ -26,9 +26,9 @@ namespace DoasCore.Spectra
 			}
 			public override bool CanResetValue(object component) { return true; }
 			/// <summary>
-			/// ComponentType throws when Data is null, while PropertyType falls back to string.
+			/// PropertyType falls back to string when Data is null.
 			/// </summary>
-			public override Type ComponentType { get { return pSpectrumProperty.Data.GetType(); } }
+			public override Type ComponentType { get { return typeof(Spectrum); } }
 			public override object GetValue(object component) { return pSpectrumProperty.Data; }
 			public override bool IsReadOnly { get { return false; } }
 			public override Type PropertyType { 
