@@ -142,7 +142,8 @@ namespace DoasCore.Spectra
         {
             // The callback is unhooked before removal, because afterwards the key no longer finds
             // the property. No change event is raised on removal.
-            this.RemoveChangedCallback(key);
+            if(this.ContainsKey(key))
+                this.RemoveChangedCallback(key);
             base.Remove (key);
         }
 
@@ -197,8 +198,8 @@ namespace DoasCore.Spectra
             foreach(DictionaryEntry de in this)
             {
                 DoasCore.Spectra.SpectrumProperty spec = de.Value as DoasCore.Spectra.SpectrumProperty;
-                // Compares Data by reference, not with Equals.
-                if(spec != null && spec.Data == objData)
+                // Compares Data with Equals.
+                if(spec != null && object.Equals(spec.Data, objData))
                     return true;
             }
 
@@ -235,7 +236,7 @@ namespace DoasCore.Spectra
             foreach(DictionaryEntry de in this)
             {
                 DoasCore.Spectra.SpectrumProperty spec = de.Value as DoasCore.Spectra.SpectrumProperty;
-                if(spec != null && spec.Data == objData)
+                if(spec != null && object.Equals(spec.Data, objData))
                     return index;
 
                 index++;
