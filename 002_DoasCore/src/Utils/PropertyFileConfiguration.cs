@@ -204,9 +204,9 @@ namespace DoasCore.Utils
 					// "ab=1" is read.
 					if (!strLine.StartsWith("#") && strLine.Length > 3)
 					{
-						// The text is split at every '=', so any value part after a second '=' is
-						// dropped.
-						string[] strParts = strLine.Split('=');
+						// The text is split at the first '=' only, so the value part may itself
+						// contain '='.
+						string[] strParts = strLine.Split(new char[] {'='}, 2);
 				
 						// there should be at least 2 elements
 						if (strParts.Length >= 2) 
