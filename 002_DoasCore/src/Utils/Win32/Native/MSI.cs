@@ -149,10 +149,10 @@ namespace DoasCore.Utils.Win32.Native
 		}
 
 		[DllImport("msi.dll")]
-		public static extern MSI_ERROR MsiProcessAdvertiseScript(string szScriptFile, string szIconFolder, string hRegData, bool fShortcuts, bool fRemoveItems);
+		public static extern MSI_ERROR MsiProcessAdvertiseScript(string szScriptFile, string szIconFolder, IntPtr hRegData, bool fShortcuts, bool fRemoveItems);
 
 		[DllImport("msi.dll")]
-		public static extern MSI_ERROR MsiAdvertiseScript(string szScriptFile, uint dwFlags, StringBuilder phRegData, bool fRemoveItems);
+		public static extern MSI_ERROR MsiAdvertiseScript(string szScriptFile, uint dwFlags, IntPtr phRegData, bool fRemoveItems);
 		/// <summary>
 		/// lpProductBuf39 must hold 39 characters: a braced product code of 38 plus the terminator.
 		/// The other buffers use in/out character counts as in MsiGetProductInfo.
