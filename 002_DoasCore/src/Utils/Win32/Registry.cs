@@ -239,7 +239,7 @@ namespace DoasCore.Utils.Win32
 				return kVersionRoot;
 			}
 			// Create a path for the application and version type
-			kVersionRoot = OpenSubKey( kRoot, szRegPath + vri.ProductVersion );
+			kVersionRoot = OpenSubKey( kRoot, szRegPath + "\\" + vri.ProductVersion );
 			if( kVersionRoot == null )
 				kVersionRoot = CreateSubKey( kRoot, "SOFTWARE\\" +
 					vri.CompanyName + "\\" +
