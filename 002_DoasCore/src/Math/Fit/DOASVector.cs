@@ -59,10 +59,9 @@ namespace DoasCore.Math.Fit
 		/// </summary>
 		public double Delta(int iOffset, int iSize)
 		{
-			// A negative size means everything from the start of the vector, so with a nonzero
-			// offset Size is used as the count, not Size minus offset.
+			// A negative size means everything from the offset to the end of the vector.
 			if(iSize<0)
-				iSize = Size;
+				iSize = Size - iOffset;
 
 			return System.Math.Abs(Max(iOffset,iSize)-Min(iOffset,iSize));
 		}
@@ -89,7 +88,7 @@ namespace DoasCore.Math.Fit
 		public double DeltaRel(int iOffset, int iSize)
 		{
 			if(iSize<0)
-				iSize = Size;
+				iSize = Size - iOffset;
 
 			double fAvg = System.Math.Abs(Average(iOffset, iSize));
 			// A zero average would divide by zero; zero is returned instead of infinity.
@@ -164,7 +163,7 @@ namespace DoasCore.Math.Fit
 		public void FindStrongestAbsorption(out int iLeftIndex, out int iMidIndex,out int iRightIndex, double fRange, int iOffset, int iSize)
 		{
 			if(iSize<0)
-				iSize = Size;
+				iSize = Size - iOffset;
 
 			// All three indices start equal, so the starting density is ln(1) = 0 and only a real
 			// dip replaces the result.
