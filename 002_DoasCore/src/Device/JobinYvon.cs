@@ -35,8 +35,7 @@ namespace DoasCore.Device
 			// create the default calibration values
 			if (madJYCalibPoly == null)
 			{
-				// If loading fails, the catch resets the array to null, and a later constructor
-				// retries the load.
+				// If loading fails, the catch leaves an empty polynomial for every grating.
 				madJYCalibPoly = new MonitoredArrayDouble[MAXGRATINGS];
 				// Calibration is read from the configuration of the Acton assembly, not this one,
 				// so both drivers share one "Calibration" section.
@@ -59,9 +58,8 @@ namespace DoasCore.Device
 				}
 				catch(Exception)
 				{
-					// After a failure the array stays null until another instance is constructed,
-					// and CalibrationPolynomial then throws on access.
-					madJYCalibPoly = null;
+					for (int i=0; i<MAXGRATINGS; i++)
+						madJYCalibPoly[i] = new MonitoredArrayDouble();
 				}
 			}
 

@@ -58,7 +58,8 @@ namespace DoasCore.Device
                 catch (Exception )
                 {
                     // disable loading of these settings
-                    madOOCalibPoly = null;
+                    for (int i = 0; i < MAXGRATINGS; i++)
+                        madOOCalibPoly[i] = new MonitoredArrayDouble();
                 }
             }
         }

@@ -39,9 +39,10 @@ namespace DoasCore.Device
                 } 
                 catch(Exception) 
                 {  
-                    // Any failure while reading drops the whole array, so no half-loaded
-                    // calibration remains.
-                    madOOADC1000CalibPoly = null;
+                    // Any failure while reading leaves an empty polynomial in every slot, so no
+                    // half-loaded calibration remains.
+                    for (int i = 0; i < MAXGRATINGS; i++)
+                        madOOADC1000CalibPoly[i] = new MonitoredArrayDouble();
                 }
             }
             // The device type is set before the channel switch below.
@@ -100,7 +101,6 @@ namespace DoasCore.Device
 		[Category("Calibration"), Description("Edit the wavelength calibration polynomial.")]
 		public override IMonitoredArrayDouble CalibrationPolynomial 
 		{
-			// Throws if the static array could not be loaded, because it is null then.
 			get { return madOOADC1000CalibPoly[0]; }
             set 
             { 

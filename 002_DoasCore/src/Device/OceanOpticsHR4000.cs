@@ -53,7 +53,8 @@ namespace DoasCore.Device
                 catch (Exception)
                 {
                     // disable loading of these settings
-                    madOOADC1000CalibPoly = null;
+                    for (int i = 0; i < MAXGRATINGS; i++)
+                        madOOADC1000CalibPoly[i] = new MonitoredArrayDouble();
                 }
             }
             // The device type is set on the driver by every instance, after the calibration load.

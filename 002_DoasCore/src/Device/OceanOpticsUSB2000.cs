@@ -11,8 +11,7 @@ namespace DoasCore.Device
 	{
 		protected const int MAXGRATINGS = 1;
 		/// <summary>
-		/// Static and loaded once for all instances. A failed load leaves it null, so
-		/// CalibrationPolynomial throws until a later constructor retries the load.
+		/// Static and loaded once for all instances. A failed load leaves an empty polynomial.
 		/// </summary>
 		private static MonitoredArrayDouble [] madOOADC1000CalibPoly = null;
 
@@ -41,7 +40,8 @@ namespace DoasCore.Device
 				}
 				catch(Exception)
 				{
-					madOOADC1000CalibPoly = null;
+					for (int i=0; i<MAXGRATINGS; i++)
+						madOOADC1000CalibPoly[i] = new MonitoredArrayDouble();
 				}
 			}
 

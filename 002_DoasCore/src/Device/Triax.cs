@@ -43,9 +43,9 @@ namespace DoasCore.Device
 					}
 
 				} catch (Exception) {
-					// A failed read leaves the table null, which is never retried, so
-					// CalibrationPolynomial will then throw on every access.
-					madTriaxCalibPoly = null;
+					// A failed read leaves an empty polynomial in every slot of the table.
+					for (int i = 0; i < MAXGRATINGS; ++i)
+						madTriaxCalibPoly[i] = new MonitoredArrayDouble();
 				}
 			}
 			InitAdditionalComponents();
