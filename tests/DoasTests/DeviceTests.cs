@@ -61,6 +61,18 @@ namespace DoasTests
 			Triax triax = new Triax();
 			Assert.True(triax.DummyReadout());
 			Assert.True(triax.ScanSignalLevel(10.0) < triax.ScanSignalLevel(100.0));
+
+			// a spectrograph that is not configured leaves the panel without a device; Scan still ends
+			IConfiguration user = ConfigurationFactory.CreateConfiguration(typeof(Spectrograph).Assembly);
+			user.Section = "Device";
+			user.SetString("Spectrograph", "None");
+			SpectrographControl panel = new SpectrographControl();
+			Assert.True(panel.Scan());
+			for (int i = 0; i < 100 && UiTests.Field<bool>(panel, "bActionRunning"); i++)
+				System.Threading.Thread.Sleep(20);
+			Assert.False(UiTests.Field<bool>(panel, "bActionRunning"));
+			user.SetString("Spectrograph", "Acton");
+			panel.Dispose();
 		}
 
 		[Fact]
@@ -129,6 +141,7 @@ namespace DoasTests
 			Assert.Equal(12.5, temperature.Temperature);
 
 			ADCControl panel = new ADCControl();
+			UiTests.Field<Button>(panel, "buttonRefresh").PerformClick();
 			panel.Device = adc;
 			Assert.Equal(adc.NumADCChannels, UiTests.Field<ListView>(panel, "listView1").Items.Count);
 			panel.Dispose();

@@ -39,6 +39,38 @@ namespace DoasTests
 			Assert.Equal(4.0, gauss.Sigma, 4);
 			Assert.Equal(2.0, gauss.Scale, 4);
 			Assert.True(fit.ChiSquare < 1e-8);
+
+			// a product's basis function and a product of matrices whose shapes differ
+			MulFunction product = new MulFunction();
+			PolynomialFunction factor = new PolynomialFunction(1);
+			factor.SetCoefficient(0, 1.0);
+			factor.SetCoefficient(1, 3.0);
+			product.AddOperand(new PolynomialFunction(0));
+			product.AddOperand(factor);
+			Assert.Equal(7.0, product.GetLinearBasisFunction(2.0, 0, false), 10);
+			Matrix rows = new Matrix().Copy(new double[] { 1, 2, 3, 4, 5, 6 }, 2, 3);
+			rows.Mul(new Matrix().Copy(new double[] { 1, 1, 1 }, 3, 1));
+			Assert.Equal(new double[] { 6, 15 }, new double[] { rows[0, 0], rows[1, 0] });
+		}
+
+		[Fact]
+		public void J24_FixedParameterStaysWhileTheOthersAreFitted()
+		{
+			Vector x = new Vector(20), y = new Vector(20);
+			for (int i = 0; i < 20; i++)
+			{
+				x[i] = i;
+				y[i] = 2.0 * i + 3.0 * i * i;
+			}
+			PolynomialFunction parabola = new PolynomialFunction(2);
+			Assert.True(parabola.FixParameter(0, 0.0));
+			LeastSquareFit lsq = new LeastSquareFit(new StandardMetricFunction(new DiscreteFunction(x, y), parabola));
+			lsq.FitRange = x;
+			Assert.True(lsq.PrepareMinimize());
+			lsq.Minimize();
+			Assert.Equal(0.0, parabola.GetCoefficient(0), 8);
+			Assert.Equal(2.0, parabola.GetCoefficient(1), 8);
+			Assert.Equal(3.0, parabola.GetCoefficient(2), 8);
 		}
 	}
 }

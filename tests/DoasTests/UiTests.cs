@@ -128,6 +128,16 @@ namespace DoasTests
 		}
 
 		[Fact]
+		public void J27_ConsoleKeepsTheNewestOutputWhenItFillsUp()
+		{
+			DoasUI.Docking.Console console = new DoasUI.Docking.Console();
+			console.Write(new string('a', 4000));
+			console.Write(new string('b', 13000));
+			Assert.EndsWith("a" + new string('b', 13000), console.Text);
+			console.Dispose();
+		}
+
+		[Fact]
 		public void J32_EditStartsTheConfiguredEditor()
 		{
 			string dir = Scratch("editor");
