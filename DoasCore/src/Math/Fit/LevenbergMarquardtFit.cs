@@ -200,7 +200,7 @@ namespace DoasCore.Math.Fit
 		  {
 			  // fill skipped mAlpha entries
 			  if (mAlpha[j,j] == 0.0)
-				  mAlpha[j,j] = 1.0E-25;
+				  mAlpha[j,j] = Matrix.fNearlyZero;
 			  for (int k=0; k<j; k++)
 			  {
 				  mAlpha[k,j] = mAlpha[j,k];

@@ -194,7 +194,7 @@ namespace DoasCore.Math.Fit
 			if (fVal <= 0)
 			{
 				bInvalid = true;
-				return 1.0E-25;
+				return ConstDefinitions.NearlyZero;
 			}
 			bInvalid = false;
 			return System.Math.Log(fVal);
@@ -211,7 +211,7 @@ namespace DoasCore.Math.Fit
 				if (fVal <= 0)
 				{
 					bInvalid = true;
-					fVal = 1.0E-25;
+					fVal = ConstDefinitions.NearlyZero;
 				}
 				else
 				{
@@ -230,7 +230,7 @@ namespace DoasCore.Math.Fit
 			if (fValue == 0)
 			{
 				bInvalid = true;
-				return 1.0E-25;
+				return ConstDefinitions.NearlyZero;
 			}
 			return (pfOperand.GetSlope(fXValue) / fValue);
 		}
@@ -248,7 +248,7 @@ namespace DoasCore.Math.Fit
 				if (fValue == 0)
 				{
 					bInvalid = true;
-					fValue = 1.0E-25;
+					fValue = ConstDefinitions.NearlyZero;
 				}
 				else
 				{
@@ -275,7 +275,7 @@ namespace DoasCore.Math.Fit
 			if (fVal <= 0)
 			{
 				bInvalid = true;
-				return 1.0E-25;
+				return ConstDefinitions.NearlyZero;
 			}
 			int iSize = bFixedID ? pfOperand.LinearParameterVector.Size :
 				pfOperand.LinearParameterVector.FullParameterSize;
@@ -315,7 +315,7 @@ namespace DoasCore.Math.Fit
 				if (fVal <= 0)
 				{
 					bInvalid = true;
-					fVal = 1.0E-25;
+					fVal = ConstDefinitions.NearlyZero;
 				}
 				else
 				{

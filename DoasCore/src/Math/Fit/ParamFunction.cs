@@ -82,8 +82,8 @@ namespace DoasCore.Math.Fit
 
             fBasic = GetValue(fXValue);
 
-            mDelta = 0.001;
-            mNearlyZero = 1e-25;
+            mDelta = ConstDefinitions.Delta;
+            mNearlyZero = ConstDefinitions.NearlyZero;
 
             do
             {
@@ -129,8 +129,8 @@ namespace DoasCore.Math.Fit
             double fDelAmount;
             bool bLoop = true;
 
-            mDelta = 0.001;
-            mNearlyZero = 1e-25;
+            mDelta = ConstDefinitions.Delta;
+            mNearlyZero = ConstDefinitions.NearlyZero;
 
             do
             {
@@ -181,8 +181,8 @@ namespace DoasCore.Math.Fit
                 double fDelAmount;
                 bool bLoop = true;
 
-                mDelta = 0.001;
-                mNearlyZero = 1e-25;
+                mDelta = ConstDefinitions.Delta;
+                mNearlyZero = ConstDefinitions.NearlyZero;
 
                 do
                 {
@@ -530,8 +530,8 @@ namespace DoasCore.Math.Fit
         protected Vector mBackupLinearParams = new Vector();
         protected ParameterVector mNonlinearParams = new ParameterVector();
         protected Vector mBackupNonlinearParams = new Vector();
-        protected double mNearlyZero = 1e-25;
-        protected double mDelta = .001;
+        protected double mNearlyZero = ConstDefinitions.NearlyZero;
+        protected double mDelta = ConstDefinitions.Delta;
         protected Vector mFitRange = new Vector();
         protected bool mStopAutoTune;
 
