@@ -10,9 +10,6 @@ namespace DoasCore.Math.Fit
 	{
 		private bool mNormAmp;
 
-		// normalization constant for the Gaussian amplitude (dependent on the sigma parameter)
-		private double amplitudeNormalization = 1 / System.Math.Sqrt(2 * System.Math.PI);
-
 		// ratio that transforms sigma into the full width at half maximum:
 		// FWHM = 2 sqrt(2 ln(2)) * sigma
 		private readonly double fFWHMSigma = 2 * System.Math.Sqrt(-2 * System.Math.Log(0.5));
@@ -122,8 +119,6 @@ namespace DoasCore.Math.Fit
 			set
 			{
 				mNonlinearParams.SetParameter(1, value);
-				amplitudeNormalization = System.Math.Sqrt(2*System.Math.PI)*value;
-				amplitudeNormalization = 1/amplitudeNormalization;
 			}
 		}
 
