@@ -44,19 +44,9 @@ namespace DoasUI.Docking
 			autoRescale.Checked=confUser.GetBoolean("AutomaticRescaleChecked",autoRescale.Checked);
 
 			string[] keys=confMachineDevice.SubKeys;
+			// Each subkey is one configured spectrograph.
 			foreach(string key in keys)
-			{
-				// Each subkey is one configured spectrograph; an empty or missing Name falls back
-				// to the key itself so every entry is listed.
-				confMachineDevice.Section="Spectrograph\\"+key;
-				string name=confMachineDevice.GetString("Name",null);
-				if (name==null || name=="")
-					name=key;
-				comboBoxDevice.Items.Add(name);
-			}
-
-			// Restores the base section, since later lookups rely on it after the loop changed it.
-			confMachineDevice.Section="Spectrograph";
+				comboBoxDevice.Items.Add(DeviceName(key));
 
 			UpdateDeviceInfo();
 			UpdateScanInfo();
@@ -271,13 +261,9 @@ namespace DoasUI.Docking
 			}
 
 			string device=confUserDevice.GetString("Spectrograph","Acton");
-			confMachineDevice.Section="Spectrograph\\"+device;
 			// The displayed name is looked up from the key so the combo box selection matches the
 			// entries built in the constructor.
-			string name=confMachineDevice.GetString("Name",device);
-			if (name==null || name=="")
-				name=device;
-			confMachineDevice.Section="Spectrograph";
+			string name=DeviceName(device);
 			comboBoxDevice.SelectedItem=name;
 			try
 			{
@@ -333,11 +319,7 @@ namespace DoasUI.Docking
 
 			foreach(string key in keys)
 			{
-				confMachineDevice.Section="Spectrograph\\"+key;
-				string name=confMachineDevice.GetString("Name",key);
-				if (name==null || name=="")
-					name=key;
-				if (name==currName)
+				if (DeviceName(key)==currName)
 				{
 					// Remembers the previously configured key so the old device can be restored
 					// when the new one fails to load.
@@ -355,6 +337,16 @@ namespace DoasUI.Docking
 				UpdateDeviceInfo();
 			}
 
+		}
+
+		// The name a configured spectrograph is listed under: its Name, or its key when the Name is
+		// empty or missing, so every entry is listed. The base section is restored afterwards.
+		private string DeviceName(string key)
+		{
+			confMachineDevice.Section="Spectrograph\\"+key;
+			string name=confMachineDevice.GetString("Name",null);
+			confMachineDevice.Section="Spectrograph";
+			return (name==null || name=="") ? key : name;
 		}
 
 		// Shows an error message box, made and shown on the panel's thread; the device thread waits for it
