@@ -1,5 +1,10 @@
 using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Threading;
 using DoasCore.HMI;
 using DoasCore.IO;
 using DoasCore.Spectra;
@@ -16,6 +21,39 @@ namespace DoasTests
 			string file = Path.Combine(Scratch("io"), "s.unknown");
 			File.WriteAllText(file, "1 2\n");
 			Assert.Throws<IOException>(() => new SpectrumFile().Open(file));
+		}
+
+		[Fact]
+		public void J10_AsciiCommentsAfterASemicolonAreSkipped()
+		{
+			string file = Path.Combine(Scratch("io"), "comments.asc");
+			File.WriteAllText(file, "1\t10\n2\t20 ; lamp on\n; note\n3\t30\n");
+			// every row is read; the spectrum it then makes ends at the licence check
+			using (FileStream fs = File.OpenRead(file))
+				Assert.IsType<LicenseException>(Record.Exception(() => new ASCIIFile().Deserialize(fs)).GetBaseException());
+		}
+
+		[Fact]
+		public void J15_Sp2KeepsPropertyKeysAndRefusesForeignTypes()
+		{
+			// a property stored under another key comes back under that key
+			SpectrumPropertyList list = new SpectrumPropertyList();
+			list["Site"] = "Heidelberg";
+			list["Copy"] = list.GetSpectrumPropertyObject("Site");
+			Sp2File sp2 = new Sp2File();
+			sp2.Binder = new VersionIndependentBinder();
+			MemoryStream ms = new MemoryStream();
+			sp2.Serialize(ms, list);
+			ms.Position = 0;
+			SpectrumPropertyList read = (SpectrumPropertyList)sp2.Deserialize(ms);
+			Assert.Equal(new object[] { "Copy", "Site" }, new ArrayList(read.Keys).ToArray());
+			Assert.Equal("Heidelberg", read["Copy"]);
+
+			// a file holding a type that no spectrum holds is refused
+			string file = Path.Combine(Scratch("io"), "foreign.sp2");
+			using (FileStream fs = File.Create(file))
+				sp2.Serialize(fs, new Version(1, 2));
+			Assert.Throws<SerializationException>(() => new SpectrumFile().Open(file));
 		}
 
 		[Fact]
@@ -82,6 +120,18 @@ namespace DoasTests
 			Assert.Contains("ASCII", machine.GetStringArray("PriorityOrder", null));
 			Assert.Contains("ASCII", machine.SubKeys);
 			Assert.Contains("*.asc", SpectrumFile.Filter);
+
+			// a properties file's numbers are read the same on a comma-decimal machine
+			File.WriteAllText(Path.ChangeExtension(typeof(FileTests).Assembly.Location, ".Machine.props"), "Tests.Gain=1.5\n");
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				PropertyFileConfiguration props = new PropertyFileConfiguration(typeof(FileTests).Assembly);
+				props.Section = "Tests";
+				Assert.Equal(1.5, props.GetDouble("Gain", 0));
+			}
+			finally { Thread.CurrentThread.CurrentCulture = culture; }
 		}
 	}
 }

@@ -172,7 +172,7 @@ namespace DoasCore.IO
 						if(Char.IsLetter(line[i]) && line[i] != 'e') break;
 					if(i >= line.Length)
 					{
-						string[] segs = line.Split(new char[]{' ',';',',','\t'});
+						string[] segs = line.Split(new char[]{' ',',','\t'});
 						numColumns = 0;
 						double[] rec = new double[segs.Length];
 						for(i=0; i<segs.Length;i++)
@@ -220,7 +220,7 @@ namespace DoasCore.IO
 				double[] rec = new double[numColumns];
 				do
 				{
-					string[] segs = line.Split(new char[]{' ',';',',','\t'});
+					string[] segs = line.Split(new char[]{' ',',','\t'});
 					int i, numPresent=0;
 					for(i=0; i<segs.Length; i++)
 					{

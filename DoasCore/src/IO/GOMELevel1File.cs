@@ -167,9 +167,9 @@ namespace DoasCore.IO
 						pb.Minimum	= StartPixel;
 						pb.Maximum = StopPixel;
 					
-						// The step must be positive or this loop never ends. If the step does not
-						// land on the stop pixel, dtStop keeps its initial DateTime.Now value
-						// instead of a measurement time.
+						// The step must be positive or this loop never ends. The stop time is that
+						// of the last pixel read, which the step may place before the stop pixel
+						// and which may be the start pixel itself.
 						for ( int i = StartPixel; i <= StopPixel; i += PixelStep )
 						{
 							// Cancelling returns null without disposing the progress bar; the
@@ -183,7 +183,7 @@ namespace DoasCore.IO
 							glf.CurrentPixel = i;
 							if ( i == StartPixel )
 								dtStart = glf.UTCDateAndTime;
-							else if ( i == StopPixel )
+							if ( i + PixelStep > StopPixel )
 								dtStop = glf.UTCDateAndTime;
 
 							spc.Rows.Add( new MonitoredArrayDouble( glf.CurrentSpectrum ) );
@@ -216,7 +216,7 @@ namespace DoasCore.IO
 							glf.CurrentPixel = i;
 							if ( i == StartPixel )
 								dtStart = glf.UTCDateAndTime;
-							else if ( i == StopPixel )
+							if ( i + PixelStep > StopPixel )
 								dtStop = glf.UTCDateAndTime;
 
 							spc.Rows.Add( new MonitoredArrayDouble( glf.CurrentSpectrumError ) );

@@ -931,7 +931,7 @@ public class SpecMath
 			if (iNew < 0)
 				iNew += iMathSize;
 
-			specData.Intensity[i + specData.MathLow] = specTemp[iNew + specData.MathLow];
+			specData.Intensity[iNew + specData.MathLow] = specTemp[i + specData.MathLow];
 		}
 		specData.ResumeEvents();
 		return specData;

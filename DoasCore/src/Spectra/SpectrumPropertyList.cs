@@ -42,14 +42,25 @@ namespace DoasCore.Spectra
 			// The key must match GetObjectData. Null slots come from the padding to Capacity and
 			// are skipped.
 			object[] arrValues = (object[]) info.GetValue("SortedList+values", typeof(System.Array));
+			// Streams written without the keys restore each property under its name.
+			object[] arrKeys = null;
+			try
+			{
+				arrKeys = (object[]) info.GetValue("SortedList+keys", typeof(System.Array));
+			}
+			catch(SerializationException)
+			{
+			}
             this.SpectrumPropertyListChangedEvent = (SpectrumPropertyListChanged) 
                 info.GetValue("SpectrumPropertyListChangedEvent", typeof(SpectrumPropertyListChanged));
 			if(arrValues != null)
 			{
+				int iIndex = 0;
 				foreach(SpectrumProperty prop in arrValues)
 				{
 					if(prop != null)
-						this.Add(prop.Name, prop.Data);
+						this.Add(arrKeys != null ? arrKeys[iIndex].ToString() : prop.Name, prop.Data);
+					iIndex++;
 				}
 			}
 		}
@@ -66,12 +77,15 @@ namespace DoasCore.Spectra
             // The array has Capacity slots, not Count, so the slots after Count stay null; the
             // deserialization constructor relies on skipping them.
             object[]    arrValues = new object[this.Capacity];
+            object[]    arrKeys = new object[this.Capacity];
 
 			for(int iIndex=0; iIndex < this.Count; iIndex++) {
                 arrValues[iIndex] = this.GetByIndex(iIndex);
+                arrKeys[iIndex] = this.GetKey(iIndex);
             }
 
 			info.AddValue("SortedList+values", arrValues);
+			info.AddValue("SortedList+keys", arrKeys);
             // The event's subscribers are serialized too, so they must be serializable.
             info.AddValue("SpectrumPropertyListChangedEvent", this.SpectrumPropertyListChangedEvent);
 		}

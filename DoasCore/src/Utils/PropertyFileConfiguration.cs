@@ -141,7 +141,7 @@ namespace DoasCore.Utils
 		}
 		public double GetDouble (string szKey, double fDefault)
 		{
-			return Convert.ToDouble (GetValue (szKey, fDefault));
+			return Convert.ToDouble (GetValue (szKey, fDefault), System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
 		public bool SetStringArray (string szKey, string[] arrayValue)

@@ -89,13 +89,13 @@ namespace DoasCore.Math.Fit
 
 		private double Convolve(double fXValue, Func<double, double> function)
 		{
-			Vector vXKernel = Kernel.GetXData();
 			Vector vKernel  = new Vector();
 			double	fKernelPos = fXValue;
 
 			// Sets the position before reading the X grid, because the kernel's grid may depend on
 			// it.
 			Kernel.ConvolutionPosition = fKernelPos;
+			Vector vXKernel = Kernel.GetXData();
 
 			vKernel.Size = vXKernel.Size;
 			pfKernel.GetValues(vXKernel, vKernel);
