@@ -135,6 +135,22 @@ namespace DoasTests
 			console.Write(new string('b', 13000));
 			Assert.EndsWith("a" + new string('b', 13000), console.Text);
 			console.Dispose();
+
+			// output arriving while the user types elsewhere leaves the focus where it is
+			using (Form form = new Form())
+			{
+				TextBox other = new TextBox();
+				console = new DoasUI.Docking.Console();
+				console.Top = 40;
+				form.Controls.Add(other);
+				form.Controls.Add(console);
+				form.Show();
+				other.Focus();
+				Application.DoEvents();
+				console.Write(new string('c', 4000));
+				Application.DoEvents();
+				Assert.True(other.Focused);
+			}
 		}
 
 		[Fact]

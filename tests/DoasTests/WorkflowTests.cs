@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Reflection;
 using System.Windows.Forms;
 using Crownwood.Magic.Controls;
 using DoasCore.Math;
@@ -142,6 +143,15 @@ namespace DoasTests
 				Assert.NotEmpty(dialogs.Texts);
 			}
 			tooFew.Close();
+
+			// a channel edited to text in the list is refused, so the fit never reads it
+			CalibrationAssistant edited = Wizard(out wizard, 10, 301.10, 20, 302.40, 30, 303.90);
+			LabelEditEventArgs edit = new LabelEditEventArgs(1, "abc");
+			using (new DialogCloser())
+				typeof(ListView).GetMethod("OnAfterLabelEdit", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(UiTests.Field<ListView>(edited, "listViewChannel"), new object[] { edit });
+			Assert.True(edit.CancelEdit);
+			edited.Close();
 		}
 	}
 }

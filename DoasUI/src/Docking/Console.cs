@@ -84,7 +84,6 @@ namespace DoasUI.Docking {
 		}
 
 		private void ScrollToTextEnd() {			
-			Focus();
 			SelectionStart = Text.Length;
 			SelectionLength = 0;
 			ScrollToCaret();

@@ -198,6 +198,7 @@ namespace DoasUI.Tools
 			this.listViewChannel.TabIndex = 4;
 			this.listViewChannel.UseCompatibleStateImageBehavior = false;
 			this.listViewChannel.View = System.Windows.Forms.View.Details;
+			this.listViewChannel.AfterLabelEdit += new System.Windows.Forms.LabelEditEventHandler(this.listViewChannel_AfterLabelEdit);
 			// 
 			// columnHeader1
 			// 
@@ -560,9 +561,9 @@ namespace DoasUI.Tools
 				Console.WriteLine("");
 
 				// Set the spectrum size
-				specError.NChannel = specTmp.NChannel = specCurrent.NChannel;
+				specError.NChannel = specTmp.NChannel = specCurrent != null ? specCurrent.NChannel : specTmp.NChannel;
 				// The result spectrum is sized to the current spectrum so that every channel of
-				// that spectrum gets a calibrated wavelength.
+				// that spectrum gets a calibrated wavelength; without one it keeps its own size.
 				specError.NumRows = specTmp.NumRows =  1;
 
 				// Set Chart Style
@@ -831,6 +832,22 @@ namespace DoasUI.Tools
 		private void menuItemDelete_Click(object sender, System.EventArgs e)
 		{
 			this.buttonDelete_Click(sender,e);
+		}
+
+		private void listViewChannel_AfterLabelEdit(object sender, System.Windows.Forms.LabelEditEventArgs e)
+		{
+			// The label is the channel, which the fit reads as a number; other text is refused.
+			if( e.Label == null )
+				return;
+			try
+			{
+				Convert.ToDouble(e.Label);
+			}
+			catch( FormatException ex )
+			{
+				e.CancelEdit = true;
+				MessageBox.Show("Please enter a valid channel." + Environment.NewLine + "Error: " + ex.Message, "Calibration", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 		#endregion
 	}
