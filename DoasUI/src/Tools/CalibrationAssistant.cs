@@ -583,6 +583,12 @@ namespace DoasUI.Tools
 					// 300.4 fails at the third channel.
 					int direction = 0;
 					specTmp.Intensity[0] = pfCalib.GetValue(0);
+					// A data point at channel 0 gets its error here, since the loop starts at 1.
+					if( pix.Size > 0 && System.Math.Round(pix[0]) == 0 )
+					{
+						specError.Intensity[0] = ldata[0] - specTmp.Intensity[0];
+						pix_cnt++;
+					}
 					for( int i=1; i<specTmp.NChannel; i++ )
 					{
 						specTmp.Intensity[i] = pfCalib.GetValue(i);
